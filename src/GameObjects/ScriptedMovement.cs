@@ -1,0 +1,70 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using SpaceGame.GameObjects;
+using SpaceGame.Utility;
+
+namespace SpaceGame.GameObjects
+{
+    [System.Serializable]
+    public class ScriptedMovement : MonoBehaviour
+    {
+        private ShipControls shipControls;
+        public List<ScriptedAction> actions;
+
+        private DateTime lastSystemTime;
+        private float totalTime;
+
+        void Awake()
+        {
+            // Without a ShipControls on the parent there is nothing to drive, so the object
+            // disables itself instead of failing each frame.
+            if (transform.parent == null)
+            {
+                Debug.LogError("ScriptedMovement doesn't have a parent, shutting down");
+                gameObject.SetActive(false);
+            }
+            else
+            {
+                shipControls = transform.parent.GetComponent<ShipControls>();
+                if (shipControls == null)
+                {
+                    Debug.LogError("ScriptedMovement's parent doesn't have a ShipControls, shutting down");
+                    gameObject.SetActive(false);
+                }
+            }
+
+            lastSystemTime = DateTime.Now;
+        }
+
+        void Update()
+        {
+            // Only the milliseconds component of the elapsed span is read, so a gap of 1.25 s
+            // yields 0.25 s; frame time comes from the wall clock, not Unity's Time.
+            float deltaTime = ((float)DateTime.Now.Subtract(lastSystemTime).Milliseconds) / 1000;
+            totalTime += deltaTime;
+            foreach (ScriptedAction action in actions)
+            {
+                // An action counts only while totalTime is still below its startTime and it has
+                // duration left; duration is consumed in place, so the list is changed as it runs.
+                if (action.startTime > totalTime && action.duration > 0)
+                {
+                    action.duration -= deltaTime;
+                    switch (action.actionType)
+                    {
+                        case ScriptedActionType.thrust:
+                            break;
+                        case ScriptedActionType.left:
+                            break;
+                        case ScriptedActionType.right:
+                            break;
+                    }
+                }
+            }
+
+            // The clock advances by the counted delta rather than being reset to now, so whole
+            // seconds dropped at line 44 stay in the next frame's span.
+            lastSystemTime = lastSystemTime.AddMilliseconds((double)deltaTime * 1000);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+/// <summary>
+/// Only bits 24 to 26 are used; FlipX | Rot90 is 0x05000000, None clears all.
+/// </summary>
+[Flags]
+public enum tk2dTileFlags {
+	None = 0x00000000,
+	FlipX = 0x01000000,
+	FlipY = 0x02000000,
+	Rot90 = 0x04000000,
+}
