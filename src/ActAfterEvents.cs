@@ -7,7 +7,6 @@ using SpaceGame.Events;
 namespace SpaceGame
 {
 	using SpaceGame.Cam;
-	using SpaceGame.Stats;
 	using HashTable = System.Collections.Hashtable;
 
 namespace SingleUse.DriversEd {

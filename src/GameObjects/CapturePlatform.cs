@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using SpaceGame.Anim;
-using SpaceGame.Objects;
 using SpaceGame.GameSetup;
 using SpaceGame.Events;
 

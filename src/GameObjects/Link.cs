@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SpaceGame.Objects;
 
 namespace SpaceGame.GameObjects
 {

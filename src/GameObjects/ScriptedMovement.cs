@@ -53,10 +53,13 @@ namespace SpaceGame.GameObjects
                     switch (action.actionType)
                     {
                         case ScriptedActionType.thrust:
+                            shipControls.FireEngines(1f, EngineInputTypes.thrust);
                             break;
                         case ScriptedActionType.left:
+                            shipControls.FireEngines(1f, EngineInputTypes.left);
                             break;
                         case ScriptedActionType.right:
+                            shipControls.FireEngines(1f, EngineInputTypes.right);
                             break;
                     }
                 }

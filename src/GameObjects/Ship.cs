@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using SpaceGame.Events;
 using SpaceGame.Cam;
 using SpaceGame.Effects;
-using SpaceGame.GUI;
-using SpaceGame.Pickups;
 using SpaceGame.Utility;
 using SpaceGame.GameSetup;
 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SpaceGame.Utility;
 using SpaceGame.Cam;
-using SpaceGame.Pickups;
 using SpaceGame.Events;
 using SpaceGame.Effects;
 using SpaceGame.GameSetup;
@@ -172,7 +171,7 @@ namespace SpaceGame.GameObjects
             thrusterInput = Input.GetAxis("Vertical");
         }
 
-        private void FireEngines(float thrustValue, EngineInputTypes inputType)
+        public void FireEngines(float thrustValue, EngineInputTypes inputType)
         {
             foreach (EngineMapping em in engines)
             {

@@ -1,4 +1,3 @@
-using GameEnvironment;
 using SpaceGame.Utility;
 using SpaceGame.Events;
 using SpaceGame.GameSetup;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using System.Text;
-using SpaceGame.Achievements;
 using System;
 using System.Runtime.Serialization;
 
@@ -380,35 +379,35 @@ namespace SpaceGame.GameSetup {
 				if (accountScore != null) {
 						switch (GetMode ()) {
 						case LevelModes.challenge:
-							if (accountScore.challengeState == LevelStates.unlocked) {
+							if (accountScore.challengeState == LevelStates.available) {
 								Instance.selectedMode = GetMode ();
 							} else {
 								Instance.selectedMode = LevelModes.story;
 							}	
 							break;
 						case LevelModes.time:
-							if (accountScore.timeState == LevelStates.unlocked) {
+							if (accountScore.timeState == LevelStates.available) {
 								Instance.selectedMode = GetMode ();
 							} else {
 								Instance.selectedMode = LevelModes.story;
 							}	
 							break;
 						case LevelModes.fuel:
-							if (accountScore.fuelState == LevelStates.unlocked) {
+							if (accountScore.fuelState == LevelStates.available) {
 								Instance.selectedMode = GetMode ();
 							} else {
 								Instance.selectedMode = LevelModes.story;
 							}						
 							break;
 						case LevelModes.health:
-							if (accountScore.healthState == LevelStates.unlocked) {
+							if (accountScore.healthState == LevelStates.available) {
 								Instance.selectedMode = GetMode ();
 							} else {
 								Instance.selectedMode = LevelModes.story;
 							}						
 							break;
 						case LevelModes.free:
-							if (accountScore.freeState == LevelStates.unlocked) {
+							if (accountScore.freeState == LevelStates.available) {
 								Instance.selectedMode = GetMode ();
 							} else {
 								Instance.selectedMode = LevelModes.story;

@@ -4,9 +4,6 @@ using System;
 using System.Runtime.Serialization;
 
 
-using SpaceGame.Managers;
-using SpaceGame.Positioners;
-using SpaceGame.Scenes.Intro;
 
 namespace SpaceGame.GameSetup {
     /// <summary>
@@ -198,7 +195,7 @@ namespace SpaceGame.GameSetup {
         /// </summary>
         public static string LevelModesToString(LevelModes levelMode) {
             switch(levelMode) {
-                case LevelModes.normal:
+                case LevelModes.story:
                     return "Normal";
                 default:
                     string original = levelMode.ToString();

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 
 using SpaceGame.GameSetup;
-using SpaceGame.Positioners;
 
 namespace SpaceGame.GameSetup {
     /// <summary>

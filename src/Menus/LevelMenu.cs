@@ -237,7 +237,7 @@ namespace SpaceGame.Menus {
 
                 // Stops at the first level that is not available, so later levels are never shown
                 // even if available.
-                while (tmpLevel != null && GameData.GetAccount().IsLevelAvailable(tmpLevel.Value, GameData.GetDifficulty()) == Level.PlayerLevelAvailability.Available)
+                while (tmpLevel != null && GameData.GetAccount().IsLevelAvailable(tmpLevel.Value, GameData.GetDifficulty()) == LevelStates.available)
                 {
                     GameObject levelSelect1 = (GameObject)Instantiate(levelSelectPrefab);
                     levelSelect1.transform.parent = levelMenu.transform;
@@ -309,7 +309,7 @@ namespace SpaceGame.Menus {
             LinkedListNode<Level> tmpLevel = currentAct.Value.levels.First;
             currentLevel = currentAct.Value.levels.First;
 
-            while (tmpLevel != null && GameData.GetAccount().IsLevelAvailable(tmpLevel.Value, GameData.GetDifficulty()) == Level.PlayerLevelAvailability.Available)
+            while (tmpLevel != null && GameData.GetAccount().IsLevelAvailable(tmpLevel.Value, GameData.GetDifficulty()) == LevelStates.available)
             {
                 availableLevels++;
 

@@ -221,7 +221,7 @@ namespace SpaceGame.Menus
                 switch (mode)
                 {
                     case LevelModes.story:
-                        if (accountScore.normalState == UnlockStates.unlocked)
+                        if (accountScore.normalState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.normalMode);
                             currentModeState = modeOrder.Find(ModeSelectStates.normalMode);
@@ -242,7 +242,7 @@ namespace SpaceGame.Menus
                         }
                         break;
                     case LevelModes.health:
-                        if (accountScore.healthState == UnlockStates.unlocked)
+                        if (accountScore.healthState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.healthMode);
                             if (accountScore.bestHealth != -1)
@@ -264,7 +264,7 @@ namespace SpaceGame.Menus
                         }
                         break;
                     case LevelModes.fuel:
-                        if (accountScore.fuelState == UnlockStates.unlocked)
+                        if (accountScore.fuelState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.fuelMode);
                             if (accountScore.bestFuel != -1)
@@ -284,7 +284,7 @@ namespace SpaceGame.Menus
                         }
                         break;
                     case LevelModes.time:
-                        if (accountScore.timeState == UnlockStates.unlocked)
+                        if (accountScore.timeState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.timeMode);
                             if (accountScore.bestTime != -1)
@@ -304,7 +304,7 @@ namespace SpaceGame.Menus
                         }
                         break;
                     case LevelModes.challenge:
-                        if (accountScore.challengeState == UnlockStates.unlocked)
+                        if (accountScore.challengeState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.challengeMode);
                             if (accountScore.bestChallengeScore != -1)
@@ -324,7 +324,7 @@ namespace SpaceGame.Menus
                         }
                         break;
                     case LevelModes.free:
-                        if (accountScore.freeState == UnlockStates.unlocked)
+                        if (accountScore.freeState == LevelStates.available)
                         {
                             modeOrder.AddLast(ModeSelectStates.freeMode);
                             // Free mode shows how many secrets were found, and shows nothing when

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SpaceGame.SceneSetup;
-using SpaceGame.ShipControl;
-using SpaceGame.StatusComponent;
 using SpaceGame.GameSetup;
 using System.Linq;
-using SpaceGame.Combat;
 
 namespace SpaceGame.Menus
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using SpaceGame.GameObjects;
+using SpaceGame.SceneSetup;
 using System;
 
 namespace SpaceGame.Menus {	

@@ -24,7 +24,7 @@ namespace SpaceGame.SceneSetup {
 			case DifficultySetting.easy:
 				DoAdjustments(ship, score, timer, EASYADJUSTMENT, TIMEADJUSTMENTEASY);
 				break;
-			case DifficultySetting.normal:
+			case DifficultySetting.medium:
 			default:
 				DoAdjustments(ship, score, timer, NORMALADJUSTMENT, TIMEADJUSTMENTNORMAL);
 				break;

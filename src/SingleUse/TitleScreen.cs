@@ -2,7 +2,6 @@ using UnityEngine;
 
 using SpaceGame.Menus;
 using SpaceGame.GameObjects;
-using SpaceGame.Stats;
 
 namespace SpaceGame.SingleUse {
 	[RequireComponent (typeof(AudioSource))]
