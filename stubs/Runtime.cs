@@ -205,6 +205,9 @@ namespace UnityEngine {
 			World.Broadcast(system.gameObject, "OnParticleCollision", other);
 		}
 
+		/// <summary>The objects active in the scene now, in creation order.</summary>
+		public static List<GameObject> ActiveObjects() { return World.objects.FindAll(go => go.activeInHierarchy); }
+
 		/// <summary>Drops every object, queued input and the in-memory preferences: a fresh start of the program.</summary>
 		public static void Reset() {
 			foreach (GameObject go in World.objects.ToArray()) {
