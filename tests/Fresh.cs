@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using SpaceGame.Example;
+using SpaceGame.GameSetup;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +12,8 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>
 	/// A fresh start for each test: an empty preferences file, no objects, and the game's static
-	/// state (game data, music and sound players, event bus, menu state) dropped.
+	/// state (game data, music and sound players, event bus, menu state) dropped; and the few
+	/// steps a player takes, driven through the host's side of the engine.
 	/// </summary>
 	public static class Fresh {
 		public static string Start() {
@@ -22,17 +26,69 @@ namespace SpaceGame.Tests {
 		/// <summary>As if the program were started again: what was saved stays in the file.</summary>
 		public static void NextRun() {
 			EngineHost.Reset();
-			Null(typeof(SpaceGame.GameSetup.GameData), "_instance");
+			Null(typeof(GameData), "_instance");
 			Null(typeof(SpaceGame.SceneSetup.BGMusic), "_instance");
 			Null(typeof(SpaceGame.SceneSetup.TwoDSoundPlayer), "_instance");
 			Null(typeof(SpaceGame.Events.GameEventManager), "_instance");
 			Null(typeof(SpaceGame.Menus.TitleMenu), "actMenu");
 			typeof(SpaceGame.Menus.TitleMenu).GetField("startScreenState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
 			SpaceGame.Menus.LevelMenu.ClearLoadedLevels();
+			Scenes.Register();
 		}
 
 		static void Null(Type type, string field) {
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		/// <summary>The title scene, one frame in.</summary>
+		public static void Title() {
+			EngineHost.LoadScene(Scenes.TITLE);
+			EngineHost.Frame();
+		}
+
+		/// <summary>Game data loaded as the title screen loads it, and the selected level's scene built.</summary>
+		public static void Level(LevelModes mode, string levelName = "Up and Down") {
+			GameData.Load();
+			GameData.UpdateGameData();
+			GameData.SetMode("Driver's Ed", levelName, mode);
+			EngineHost.LoadScene(GameData.GetLevel().Value.applicationLevelName);
+		}
+
+		public static void Press(string key) {
+			EngineHost.Press(key);
+			EngineHost.Frame();
+		}
+
+		/// <summary>Holds an axis for two frames (the menus move once the stick stops moving), then lets the debounce run out.</summary>
+		public static void Tap(string axis, float value) {
+			EngineHost.Hold(axis, value);
+			EngineHost.Frames(2);
+			EngineHost.Hold(axis, 0);
+			EngineHost.Seconds(0.5f);
+		}
+
+		/// <summary>Runs frames for that much wall-clock time, for menus that time their debounce by it.</summary>
+		public static void RealTime(float seconds) {
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (DateTime.Now < end) {
+				EngineHost.Frame();
+				Thread.Sleep(5);
+			}
+		}
+
+		public static GameObject Find(string name) { return GameObject.Find(name); }
+
+		public static string Text(string name) { return GameObject.Find(name).GetComponent<tk2dTextMesh>().text; }
+
+		public static T Get<T>(string name) where T : class { return GameObject.Find(name).GetComponent<T>(); }
+
+		/// <summary>An object built inactive, given its parts, then activated by the caller.</summary>
+		public static GameObject Obj(string name, GameObject parent = null, string tag = null) {
+			GameObject go = new GameObject(name);
+			if (parent == null) go.SetActive(false);
+			else { go.transform.parent = parent.transform; go.transform.localPosition = Vector3.zero; }
+			if (tag != null) go.tag = tag;
+			return go;
 		}
 	}
 }
