@@ -229,8 +229,8 @@ namespace SpaceGame.Example {
 			GameObject gameCamera = Obj("Game Camera", null, "GameCamera");
 			gameCamera.transform.position = new Vector3(0, 0, -10);
 			gameCamera.AddComponent<Camera>().orthographicSize = 20f;
-			gameCamera.AddComponent<Shake>();
 			gameCamera.AddComponent<CameraFollow>();
+			gameCamera.AddComponent<Shake>();
 			GameObject mainCamera = Obj("Main Camera", gameCamera, "MainCamera");
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<ParticleSystem>();

@@ -47,13 +47,13 @@ namespace SpaceGame.GameSetup
 		}
 		
 		/// <summary>
-		/// The overwrite field is not passed on, so stats always add. With no current account,
+		/// Adds to the stat, or replaces it when overwrite is set. With no current account,
 		/// nothing is stored.
 		/// </summary>
 		private void RegisterStat() {
 			Account currentAccount = GameData.GetAccount();
 			if (currentAccount!=null) {
-				currentAccount.AddStat(statName,statValue);
+				currentAccount.AddStat(statName,statValue,overwrite);
 			}
 		}
 	}

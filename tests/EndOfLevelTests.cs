@@ -1,0 +1,266 @@
+using System.Collections.Generic;
+using SpaceGame.Events;
+using SpaceGame.GameObjects;
+using SpaceGame.GameSetup;
+using SpaceGame.Menus;
+using SpaceGame.SceneSetup;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceGame.Tests {
+	/// <summary>J12, J13, J15: the end-of-level menus, the pause menus, stats and achievements.</summary>
+	public class EndOfLevelTests {
+		readonly List<string> events = new List<string>();
+
+		Ship Play(LevelModes mode = LevelModes.story) {
+			Fresh.Start();
+			Fresh.Level(mode);
+			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
+			EngineHost.Frames(2);
+			return Fresh.Get<Ship>("Player");
+		}
+
+		static void Place(Ship ship, float x, float y) {
+			ship.transform.position = new Vector3(x, y, 0);
+			ship.rigidbody.velocity = Vector3.zero;
+		}
+
+		static void Finish(Ship ship) {
+			Place(ship, 0, 16);
+			EngineHost.Seconds(2.2f);
+		}
+
+		/// <summary>Moves the navigation menu's cursor one row, as a held stick does, and waits out its wall-clock debounce.</summary>
+		static void Stick(string axis, float value) {
+			EngineHost.Hold(axis, value);
+			EngineHost.Frame();
+			EngineHost.Hold(axis, 0);
+			Fresh.RealTime(0.3f);
+		}
+
+		/// <summary>A passed first level, stepped through notices, money and score to the navigation menu.</summary>
+		Ship ToNavigation() {
+			Ship ship = Play();
+			Finish(ship);
+			Fresh.Press("Fire1");
+			Fresh.Press("Fire1");
+			EngineHost.Seconds(1.5f);
+			Fresh.Press("Fire1");
+			Fresh.RealTime(0.3f);
+			return ship;
+		}
+
+		[Fact]
+		public void NoticesThenMoneyThenScoreThenNavigationToTheNextLevel() {
+			Ship ship = Play();
+			Finish(ship);
+			Assert.Equal("* New modes unlocked\n", Fresh.Text("notices"));
+			Fresh.Press("Fire1");
+			Assert.Null(Fresh.Find("noticesMenu"));
+			float credited = 0f;
+			foreach (float value in Fresh.Get<SceneManager>("Scene Setup").GetBalanceSheet().Values) credited += value;
+			Assert.Equal(credited, GameData.GetAccount().GetDebt(), 3);
+			Assert.EndsWith(credited.ToString("F2"), Fresh.Text("moneyValues"));
+			Fresh.Press("Fire1");
+			Assert.Null(Fresh.Find("levelMoneyMenu"));
+			Assert.Null(Fresh.Find("passFail"));
+			EngineHost.Seconds(1.5f);
+			Assert.Equal("PASS :)", Fresh.Text("passFail"));
+			Fresh.Press("Fire1");
+			Assert.Null(Fresh.Find("scoreMenu"));
+			Assert.Equal("Next Level", Fresh.Text("returnSelectText"));
+			Fresh.RealTime(0.3f);
+			Fresh.Press("Fire1");
+			Assert.Equal("rotate-or-explode", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void NavigationRestartsTheLevel() {
+			Ship ship = ToNavigation();
+			Stick("Vertical", -1);
+			Fresh.Press("Fire1");
+			Assert.Equal("up-and-down", Application.loadedLevelName);
+			Assert.True(ship == null);
+		}
+
+		[Fact]
+		public void NavigationPlaysAnotherModeOnceAllAreUnlocked() {
+			ToNavigation();
+			Stick("Vertical", -1);
+			Stick("Vertical", -1);
+			Stick("Horizontal", 1);
+			Assert.Equal("< Time >", Fresh.Text("modeSelectText"));
+			Assert.Equal("Play Time Mode", Fresh.Text("restartSelectText"));
+			Stick("Vertical", 1);
+			Fresh.Press("Fire1");
+			Assert.Equal(LevelModes.time, GameData.GetMode());
+			Assert.Equal("up-and-down", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void NavigationGoesToTheMainMenu() {
+			ToNavigation();
+			Stick("Vertical", -1);
+			Stick("Vertical", -1);
+			Stick("Vertical", -1);
+			Fresh.Press("Fire1");
+			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void AFailedLevelOffersNoNextLevel() {
+			Ship ship = Play();
+			ship.health = 0f;
+			ship.fuel = 0f;
+			Finish(ship);
+			Assert.Contains("ScoresReady:Failed=0", events);
+			Assert.NotNull(Fresh.Find("levelMoneyMenu"));
+			Fresh.Press("Fire1");
+			EngineHost.Seconds(1.5f);
+			Assert.Equal("FAIL", Fresh.Text("passFail"));
+			Fresh.Press("Fire1");
+			Assert.Null(Fresh.Find("returnSelect"));
+			Assert.Null(Fresh.Find("modeSelect"));
+			Assert.Equal("Restart", Fresh.Text("restartSelectText"));
+		}
+
+		[Fact]
+		public void EndLevelMenuGradesTheScoresAndGoesOn() {
+			Ship ship = Play();
+			Finish(ship);
+			GameObject end = Fresh.Obj("endLevelMenu");
+			foreach (string row in new[] { "restartSelect", "levelSelect", "nextSelect" }) {
+				GameObject button = Fresh.Obj(row, end);
+				button.AddComponent<tk2dUIItem>();
+				Fresh.Obj(row + "Text", button).AddComponent<tk2dTextMesh>();
+			}
+			Fresh.Obj("nextSelect", end).SetActive(false);
+			Fresh.Obj("ScoreCategories", end).AddComponent<tk2dTextMesh>();
+			Fresh.Obj("ScoreValues", end).AddComponent<tk2dTextMesh>();
+			Fresh.Obj("selector", end).AddComponent<tk2dSprite>();
+			GameObject stamp = Fresh.Obj("stamp", end);
+			stamp.AddComponent<tk2dTextMesh>();
+			stamp.SetActive(false);
+			EndLevelMenu menu = end.AddComponent<EndLevelMenu>();
+			menu.passFailDisplay = stamp;
+			menu.SetPassFail(true);
+			end.SetActive(true);
+			Assert.Equal("Time\nDamage\nFuel\n\nTotal\n", Fresh.Text("ScoreCategories"));
+			Assert.Equal("PASS :)", stamp.GetComponent<tk2dTextMesh>().text);
+			EngineHost.Seconds(1.5f);
+			Assert.True(stamp.activeSelf);
+			Fresh.Press("Fire1");
+			EngineHost.Frame();
+			Assert.Equal("rotate-or-explode", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void EscapePausesAndResumesTheLevel() {
+			Ship ship = Play();
+			Timer timer = Fresh.Get<Timer>("Timer");
+			AudioSource music = Fresh.Find("BGMusic").GetComponent<AudioSource>();
+			Assert.True(music.isPlaying);
+			Fresh.Press("Escape");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.False(timer.IsOn());
+			Assert.False(music.isPlaying);
+			Assert.Equal("Return", Fresh.Text("returnSelectText"));
+			float paused = timer.GetTime();
+			EngineHost.Seconds(1f);
+			Assert.Equal(paused, timer.GetTime());
+			Fresh.Press("Escape");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(timer.IsOn());
+			Assert.True(music.isPlaying);
+			Assert.Null(Fresh.Find("levelInteruptMenu"));
+		}
+
+		[Fact]
+		public void ReturnInThePauseMenuResumes() {
+			Play();
+			Fresh.Press("Escape");
+			Fresh.RealTime(0.3f);
+			Stick("Vertical", 1);
+			Fresh.Press("Fire1");
+			EngineHost.Frame();
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Null(Fresh.Find("levelInteruptMenu"));
+		}
+
+		static void InLevelMenuIn() {
+			GameObject menu = Fresh.Obj("inLevelMenu");
+			foreach (string row in new[] { "restartSelect", "levelSelect", "quitSelect" }) {
+				GameObject button = Fresh.Obj(row, menu);
+				button.AddComponent<tk2dUIItem>();
+				Fresh.Obj(row + "Text", button).AddComponent<tk2dTextMesh>();
+			}
+			Fresh.Obj("selector", menu).AddComponent<tk2dSprite>();
+			menu.AddComponent<InLevelMenu>();
+			menu.SetActive(true);
+			EngineHost.Frame();
+		}
+
+		[Fact]
+		public void InLevelMenuRestartsGoesToLevelSelectAndQuits() {
+			Ship ship = Play();
+			InLevelMenuIn();
+			Fresh.Press("Fire1");
+			Assert.True(ship == null);
+			Assert.Equal("up-and-down", Application.loadedLevelName);
+
+			Play();
+			InLevelMenuIn();
+			EngineHost.Hold("Vertical", -1);
+			EngineHost.Frame();
+			EngineHost.Hold("Vertical", 0);
+			Fresh.Press("Fire1");
+			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
+
+			Play();
+			InLevelMenuIn();
+			EngineHost.Hold("Vertical", -1);
+			EngineHost.Frame();
+			Fresh.RealTime(0.3f);
+			EngineHost.Hold("Vertical", 0);
+			Fresh.Press("Fire1");
+			Assert.True(EngineHost.QuitRequested);
+		}
+
+		[Fact]
+		public void StatsAddUpAndAFinishedLevelEarnsEachAchievementOnce() {
+			Ship ship = Play();
+			Place(ship, 15, -2.2f);
+			EngineHost.Frames(2);
+			Dictionary<string, float> stats = GameData.GetAccount().GetStats();
+			Assert.Equal(1f, stats["ConeHit"]);
+			GameEventManager.Publish("STAT:ConeHit", "2");
+			Assert.Equal(3f, stats["ConeHit"]);
+			GameEventManager.Publish("STAT:ConeHit", "OVERWRITE:5");
+			Assert.Equal(5f, stats["ConeHit"]);
+			Finish(ship);
+			SceneManager manager = Fresh.Get<SceneManager>("Scene Setup");
+			Assert.Contains("Achievement: Trail Blazer", manager.GetNotices());
+			Assert.Contains("ConeHit", manager.GetNotices());
+			Assert.Equal(Achievement.ACHIEVEMENTACHIEVED, stats["Trail Blazer"]);
+			Assert.Empty(AchievementManager.Reconcile(GameData.GetAccount()));
+		}
+
+		[Fact]
+		public void AStatPadCanOverwriteAndCountsPlayerCollisions() {
+			Ship ship = Play();
+			GameObject pad = Fresh.Obj("Bumper");
+			pad.transform.position = new Vector3(30, 0, 0);
+			pad.AddComponent<BoxCollider>();
+			AddStat stat = pad.AddComponent<AddStat>();
+			stat.statName = "Bumps";
+			stat.statValue = 4f;
+			stat.onCollision = true;
+			stat.overwrite = true;
+			pad.SetActive(true);
+			GameData.GetAccount().AddStat("Bumps", 10f);
+			Place(ship, 30, 0);
+			EngineHost.Frame();
+			Assert.Equal(4f, GameData.GetAccount().GetStats()["Bumps"]);
+		}
+	}
+}
