@@ -105,11 +105,12 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-		static HashSet<long> touching = new HashSet<long>();
+		/// <summary>The pairs overlapping after the last step, and whether each met as a trigger pair.</summary>
+		static Dictionary<long, bool> touching = new Dictionary<long, bool>();
 
 		internal static void Reset() {
 			gravity = new Vector3(0, -9.81f, 0);
-			touching = new HashSet<long>();
+			touching = new Dictionary<long, bool>();
 		}
 
 		static List<T> Active<T>() where T : Component {
@@ -178,7 +179,7 @@ namespace UnityEngine {
 
 		static void Contacts() {
 			List<Collider> colliders = Active<Collider>().FindAll(c => c.enabled);
-			HashSet<long> now = new HashSet<long>();
+			Dictionary<long, bool> now = new Dictionary<long, bool>();
 			List<Action> messages = new List<Action>();
 			for (int i = 0; i < colliders.Count; i++) {
 				for (int j = i + 1; j < colliders.Count; j++) {
@@ -186,13 +187,16 @@ namespace UnityEngine {
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
 					if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
 					long key = Key(a, b);
+					bool trigger = a.isTrigger || b.isTrigger;
+					bool wasTouching = touching.TryGetValue(key, out bool wasTrigger);
 					if (!Overlap(ShapeOf(a), ShapeOf(b))) {
-						if (touching.Contains(key) && (a.isTrigger || b.isTrigger)) messages.Add(() => Trigger("OnTriggerExit", a, b));
+						if (wasTouching && wasTrigger) messages.Add(() => Trigger("OnTriggerExit", a, b));
 						continue;
 					}
-					now.Add(key);
-					bool began = !touching.Contains(key);
-					if (a.isTrigger || b.isTrigger) {
+					now[key] = trigger;
+					// A pair that turns from colliding to trigger (or back) meets anew.
+					bool began = !wasTouching || wasTrigger != trigger;
+					if (trigger) {
 						string message = began ? "OnTriggerEnter" : "OnTriggerStay";
 						messages.Add(() => Trigger(message, a, b));
 					} else if (began) {
