@@ -33,6 +33,9 @@ namespace SpaceGame.Tests {
 			Null(typeof(SpaceGame.Menus.TitleMenu), "actMenu");
 			typeof(SpaceGame.Menus.TitleMenu).GetField("startScreenState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
 			SpaceGame.Menus.LevelMenu.ClearLoadedLevels();
+			InputBroker.MuteAxis("Horizontal");
+			InputBroker.MuteAxis("Vertical");
+			InputBroker.SetEscape(false);
 			Scenes.Register();
 		}
 
