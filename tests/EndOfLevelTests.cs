@@ -10,26 +10,6 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J12, J13, J15: the end-of-level menus, the pause menus, stats and achievements.</summary>
 	public class EndOfLevelTests {
-		readonly List<string> events = new List<string>();
-
-		Ship Play(LevelModes mode = LevelModes.story) {
-			Fresh.Start();
-			Fresh.Level(mode);
-			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
-			EngineHost.Frames(2);
-			return Fresh.Get<Ship>("Player");
-		}
-
-		static void Place(Ship ship, float x, float y) {
-			ship.transform.position = new Vector3(x, y, 0);
-			ship.rigidbody.velocity = Vector3.zero;
-		}
-
-		static void Finish(Ship ship) {
-			Place(ship, 0, 16);
-			EngineHost.Seconds(2.2f);
-		}
-
 		/// <summary>Moves the navigation menu's cursor one row, as a held stick does, and waits out its wall-clock debounce.</summary>
 		static void Stick(string axis, float value) {
 			EngineHost.Hold(axis, value);
@@ -40,8 +20,8 @@ namespace SpaceGame.Tests {
 
 		/// <summary>A passed first level, stepped through notices, money and score to the navigation menu.</summary>
 		Ship ToNavigation() {
-			Ship ship = Play();
-			Finish(ship);
+			Ship ship = Fresh.Play();
+			Fresh.Finish(ship);
 			Fresh.Press("Fire1");
 			Fresh.Press("Fire1");
 			EngineHost.Seconds(1.5f);
@@ -52,8 +32,8 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void NoticesThenMoneyThenScoreThenNavigationToTheNextLevel() {
-			Ship ship = Play();
-			Finish(ship);
+			Ship ship = Fresh.Play();
+			Fresh.Finish(ship);
 			Assert.Equal("* New modes unlocked\n", Fresh.Text("notices"));
 			Fresh.Press("Fire1");
 			Assert.Null(Fresh.Find("noticesMenu"));
@@ -109,11 +89,11 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void AFailedLevelOffersNoNextLevel() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			ship.health = 0f;
 			ship.fuel = 0f;
-			Finish(ship);
-			Assert.Contains("ScoresReady:Failed=0", events);
+			Fresh.Finish(ship);
+			Assert.Contains("ScoresReady:Failed=0", Fresh.Events);
 			Assert.NotNull(Fresh.Find("levelMoneyMenu"));
 			Fresh.Press("Fire1");
 			EngineHost.Seconds(1.5f);
@@ -126,8 +106,8 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void EndLevelMenuGradesTheScoresAndGoesOn() {
-			Ship ship = Play();
-			Finish(ship);
+			Ship ship = Fresh.Play();
+			Fresh.Finish(ship);
 			GameObject end = Fresh.Obj("endLevelMenu");
 			foreach (string row in new[] { "restartSelect", "levelSelect", "nextSelect" }) {
 				GameObject button = Fresh.Obj(row, end);
@@ -156,7 +136,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void EscapePausesAndResumesTheLevel() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			Timer timer = Fresh.Get<Timer>("Timer");
 			AudioSource music = Fresh.Find("BGMusic").GetComponent<AudioSource>();
 			Assert.True(music.isPlaying);
@@ -177,7 +157,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void ReturnInThePauseMenuResumes() {
-			Play();
+			Fresh.Play();
 			Fresh.Press("Escape");
 			Fresh.RealTime(0.3f);
 			Stick("Vertical", 1);
@@ -202,13 +182,13 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void InLevelMenuRestartsGoesToLevelSelectAndQuits() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			InLevelMenuIn();
 			Fresh.Press("Fire1");
 			Assert.True(ship == null);
 			Assert.Equal("up-and-down", Application.loadedLevelName);
 
-			Play();
+			Fresh.Play();
 			InLevelMenuIn();
 			EngineHost.Hold("Vertical", -1);
 			EngineHost.Frame();
@@ -216,7 +196,7 @@ namespace SpaceGame.Tests {
 			Fresh.Press("Fire1");
 			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
 
-			Play();
+			Fresh.Play();
 			InLevelMenuIn();
 			EngineHost.Hold("Vertical", -1);
 			EngineHost.Frame();
@@ -228,8 +208,8 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void StatsAddUpAndAFinishedLevelEarnsEachAchievementOnce() {
-			Ship ship = Play();
-			Place(ship, 15, -2.2f);
+			Ship ship = Fresh.Play();
+			Fresh.Place(ship, 15, -2.2f);
 			EngineHost.Frames(2);
 			Dictionary<string, float> stats = GameData.GetAccount().GetStats();
 			Assert.Equal(1f, stats["ConeHit"]);
@@ -237,7 +217,7 @@ namespace SpaceGame.Tests {
 			Assert.Equal(3f, stats["ConeHit"]);
 			GameEventManager.Publish("STAT:ConeHit", "OVERWRITE:5");
 			Assert.Equal(5f, stats["ConeHit"]);
-			Finish(ship);
+			Fresh.Finish(ship);
 			SceneManager manager = Fresh.Get<SceneManager>("Scene Setup");
 			Assert.Contains("Achievement: Trail Blazer", manager.GetNotices());
 			Assert.Contains("ConeHit", manager.GetNotices());
@@ -247,7 +227,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void AStatPadCanOverwriteAndCountsPlayerCollisions() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			GameObject pad = Fresh.Obj("Bumper");
 			pad.transform.position = new Vector3(30, 0, 0);
 			pad.AddComponent<BoxCollider>();
@@ -258,7 +238,7 @@ namespace SpaceGame.Tests {
 			stat.overwrite = true;
 			pad.SetActive(true);
 			GameData.GetAccount().AddStat("Bumps", 10f);
-			Place(ship, 30, 0);
+			Fresh.Place(ship, 30, 0);
 			EngineHost.Frame();
 			Assert.Equal(4f, GameData.GetAccount().GetStats()["Bumps"]);
 		}

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using SpaceGame.Events;
 using SpaceGame.Example;
+using SpaceGame.GameObjects;
 using SpaceGame.GameSetup;
 using UnityEngine;
 using Xunit;
@@ -55,6 +58,36 @@ namespace SpaceGame.Tests {
 			GameData.UpdateGameData();
 			GameData.SetMode("Driver's Ed", levelName, mode);
 			EngineHost.LoadScene(GameData.GetLevel().Value.applicationLevelName);
+		}
+
+		/// <summary>The events published since the level was built.</summary>
+		public static readonly List<string> Events = new List<string>();
+
+		/// <summary>A fresh start in the first level, built and woken but not started, its events recorded.</summary>
+		public static void Recorded(LevelModes mode = LevelModes.story) {
+			Start();
+			Level(mode);
+			Events.Clear();
+			GameEventManager.Subscribe((name, value) => Events.Add(name + "=" + value));
+		}
+
+		/// <summary>The first level two frames in, and its ship.</summary>
+		public static Ship Play(LevelModes mode = LevelModes.story) {
+			Recorded(mode);
+			EngineHost.Frames(2);
+			return Get<Ship>("Player");
+		}
+
+		/// <summary>Puts an object somewhere, at rest.</summary>
+		public static void Place(Component c, float x, float y) {
+			c.transform.position = new Vector3(x, y, 0);
+			if (c.rigidbody != null) c.rigidbody.velocity = Vector3.zero;
+		}
+
+		/// <summary>Holds the ship on the example level's finish pad until the level ends.</summary>
+		public static void Finish(Ship ship) {
+			Place(ship, 0, 16);
+			EngineHost.Seconds(2.2f);
 		}
 
 		public static void Press(string key) {

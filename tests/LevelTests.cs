@@ -10,34 +10,13 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J9, J11, J12, J13, J15: a level of the example host played from start to results.</summary>
 	public class LevelTests {
-		readonly List<string> events = new List<string>();
-
-		/// <summary>The first level in a mode, with the events published from its start recorded.</summary>
-		Ship Play(LevelModes mode = LevelModes.story) {
-			Fresh.Start();
-			Fresh.Level(mode);
-			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
-			EngineHost.Frames(2);
-			return Fresh.Get<Ship>("Player");
-		}
-
-		static void Place(Ship ship, float x, float y) {
-			ship.transform.position = new Vector3(x, y, 0);
-			ship.rigidbody.velocity = Vector3.zero;
-		}
-
 		static AccountScore FirstLevelScore() {
 			return GameData.GetAccount().GetAccountScore(GameData.GetActByOrder(1).GetLevelByOrder(10), GameData.GetDifficulty());
 		}
 
-		static void Finish(Ship ship) {
-			Place(ship, 0, 16);
-			EngineHost.Seconds(2.2f);
-		}
-
 		[Fact]
 		public void ThrustBurnsFuelAlongTheFacingAndTheAxisTurns() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			EngineHost.Hold("Vertical", 1);
 			EngineHost.Seconds(0.5f);
 			EngineHost.Hold("Vertical", 0);
@@ -45,7 +24,7 @@ namespace SpaceGame.Tests {
 			Assert.True(ship.transform.position.y > 1f);
 			Assert.Equal(0f, ship.transform.position.x, 3);
 
-			Place(ship, 0, 0);
+			Fresh.Place(ship, 0, 0);
 			EngineHost.Hold("Horizontal", 1);
 			EngineHost.Seconds(0.5f);
 			EngineHost.Hold("Horizontal", 0);
@@ -58,9 +37,9 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void RefuelPadFillsTheTankAndALauncherBoostsThrust() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			ship.fuel = 50f;
-			Place(ship, -15, 0);
+			Fresh.Place(ship, -15, 0);
 			EngineHost.Seconds(1f);
 			Assert.True(ship.fuel > 52f);
 
@@ -68,16 +47,16 @@ namespace SpaceGame.Tests {
 			launcher.transform.position = new Vector3(30, 0, 0);
 			launcher.AddComponent<BoxCollider>().isTrigger = true;
 			launcher.SetActive(true);
-			Place(ship, 30, 0);
+			Fresh.Place(ship, 30, 0);
 			EngineHost.Frames(2);
 			Assert.Equal(2250f, ship.currentForwardAcceleration);
 		}
 
 		[Fact]
 		public void AHardLandingBreaksTheGearAndDamagesWithSmokeAndShake() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			ship.rigidbody.drag = 0f;
-			Place(ship, 0, -15);
+			Fresh.Place(ship, 0, -15);
 			ship.rigidbody.velocity = new Vector3(0, -50, 0);
 			EngineHost.Frame();
 			ship.rigidbody.velocity = Vector3.zero;
@@ -89,16 +68,16 @@ namespace SpaceGame.Tests {
 			ParticleSystem cameraSmoke = Fresh.Find("Main Camera").GetComponent<ParticleSystem>();
 			Assert.Equal(50f * 0.2f, cameraSmoke.emissionRate, 2);
 			Vector3 before = Fresh.Find("Game Camera").transform.position;
-			Place(ship, before.x, before.y);
+			Fresh.Place(ship, before.x, before.y);
 			EngineHost.Frame();
 			Assert.NotEqual(new Vector3(ship.transform.position.x, ship.transform.position.y, -10), Fresh.Find("Game Camera").transform.position);
 		}
 
 		[Fact]
 		public void LandingGearTakesSoftLandingsAndTheHullTakesEveryHit() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			ship.rigidbody.drag = 0f;
-			Place(ship, 0, -15);
+			Fresh.Place(ship, 0, -15);
 			ship.rigidbody.velocity = new Vector3(0, -25, 0);
 			EngineHost.Frame();
 			ship.rigidbody.velocity = Vector3.zero;
@@ -106,7 +85,7 @@ namespace SpaceGame.Tests {
 			Assert.True(ship.transform.Find("LandingGear").GetComponent<BoxCollider>().enabled);
 
 			ship.transform.Find("LandingGear").GetComponent<BoxCollider>().enabled = false;
-			Place(ship, 0, -15);
+			Fresh.Place(ship, 0, -15);
 			ship.rigidbody.velocity = new Vector3(0, -25, 0);
 			EngineHost.Frames(4);
 			Assert.Equal(75f, ship.health, 3);
@@ -114,12 +93,12 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TooMuchDamageDestroysTheShipAndTheLevelRestarts() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			ship.TakeDamage(150f);
 			Assert.Equal(0f, ship.health);
 			Assert.True(ship.transform.Find("Explosion").gameObject.activeSelf);
 			Assert.False(ship.transform.Find("Hull").GetComponent<BoxCollider>().enabled);
-			Assert.Contains("ShipDestroyed=1", events);
+			Assert.Contains("ShipDestroyed=1", Fresh.Events);
 			EngineHost.Seconds(1.1f);
 			Assert.True(ship == null);
 			Assert.NotNull(Fresh.Get<Ship>("Player"));
@@ -128,7 +107,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void LevelRunScoresTheFinishSavesItAndUnlocksTheNextLevelAndModes() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			GameObject expense = Fresh.Obj("Expense");
 			OneTimeExpense fine = expense.AddComponent<OneTimeExpense>();
 			fine.expenseName = "Parking";
@@ -136,11 +115,11 @@ namespace SpaceGame.Tests {
 			fine.conditionKey = "ConeHit";
 			fine.conditionValue = 1f;
 			expense.SetActive(true);
-			Assert.Contains("MODE:story=story", events);
+			Assert.Contains("MODE:story=story", Fresh.Events);
 			EngineHost.Seconds(1f);
-			Finish(ship);
+			Fresh.Finish(ship);
 
-			Assert.Contains("ScoresReady:Passed=1", events);
+			Assert.Contains("ScoresReady:Passed=1", Fresh.Events);
 			SceneManager manager = Fresh.Get<SceneManager>("Scene Setup");
 			ScoreValues scores = manager.GetScores();
 			float time = Fresh.Get<Timer>("Timer").GetTime();
@@ -180,19 +159,19 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TimerCountsDownOnItsLabelAndPublishesItsTimes() {
-			Play();
+			Fresh.Play();
 			EngineHost.Seconds(2.5f);
-			Assert.Single(events.FindAll(e => e == "Timer2="));
+			Assert.Single(Fresh.Events.FindAll(e => e == "Timer2="));
 			Assert.Equal("57", Fresh.Text("TimerLabel"));
 			Assert.Equal(2.5f, Fresh.Get<Timer>("Timer").GetTime(), 1);
 		}
 
 		[Fact]
 		public void TimeOutDestroysTheShipCountsTheAttemptAndRestartsTheLevel() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			Fresh.Get<Timer>("Timer").timeElapsed = 59.95f;
 			EngineHost.Frames(5);
-			Assert.Contains("ShipDestroyed=1", events);
+			Assert.Contains("ShipDestroyed=1", Fresh.Events);
 			Assert.Equal(0f, FirstLevelScore().attempts);
 			Assert.Equal(-1f, FirstLevelScore().maxScore);
 			Assert.Null(Fresh.Find("TimerLabel"));
@@ -203,15 +182,15 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void ScoresWeighModesAndGradesFallInBands() {
-			Ship ship = Play(LevelModes.fuel);
+			Ship ship = Fresh.Play(LevelModes.fuel);
 			Score score = Fresh.Get<Score>("Score");
 			score.weights[(int)LevelModes.fuel].fuelWeight = 10f;
 			ship.fuel = 20f;
 			ship.health = 50f;
 			Fresh.Get<Timer>("Timer").timeElapsed = 70f;
 			Fresh.Get<Timer>("Timer").timeLimited = false;
-			Finish(ship);
-			Assert.Contains("ScoresReady:Failed=0", events);
+			Fresh.Finish(ship);
+			Assert.Contains("ScoresReady:Failed=0", Fresh.Events);
 			Assert.Equal(350f, Fresh.Get<SceneManager>("Scene Setup").GetScores().totalScore);
 			Assert.Equal(0.2f, FirstLevelScore().bestFuel);
 			Assert.Equal(LevelStates.locked, GameData.GetAccount().IsLevelAvailable(GameData.GetActByOrder(1).GetLevelByOrder(40), DifficultySetting.medium));
@@ -230,13 +209,13 @@ namespace SpaceGame.Tests {
 
 		/// <summary>The score menu's grade for a total, through a fresh level whose weights give exactly that.</summary>
 		void ScoreMenuGrade(float total, out string stamp, out string flavor) {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			Fresh.Get<Timer>("Timer").timeLimited = false;
 			Fresh.Get<Timer>("Timer").timeElapsed = 60f;
 			Score score = Fresh.Get<Score>("Score");
 			score.weights[0].fuelWeight = 0f;
 			score.weights[0].healthWeight = total / 100f;
-			Finish(ship);
+			Fresh.Finish(ship);
 			Fresh.Press("Fire1");
 			EngineHost.Frame();
 			Fresh.Press("Fire1");

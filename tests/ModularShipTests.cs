@@ -9,7 +9,6 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J10: a ShipControls ship built of engines, fuel tanks and hulls, in the example's level scene.</summary>
 	public class ModularShipTests {
-		readonly List<string> events = new List<string>();
 		ShipControls ship;
 		Engine main, left;
 		FuelTank first, second;
@@ -49,12 +48,10 @@ namespace SpaceGame.Tests {
 
 		/// <summary>The example's level with its classic ship put away and a modular ship in its place.</summary>
 		void Build() {
-			Fresh.Start();
-			Fresh.Level(LevelModes.story);
+			Fresh.Recorded();
 			GameObject classic = Fresh.Find("Player");
 			classic.tag = "Untagged";
 			classic.SetActive(false);
-			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
 
 			GameObject go = Fresh.Obj("Modular", null, "Player");
 			go.AddComponent<Rigidbody>();
@@ -111,8 +108,8 @@ namespace SpaceGame.Tests {
 
 			ship.ExternalSceneFinish();
 			EngineHost.Frame();
-			Assert.Contains("ShipFinished=", events);
-			Assert.Contains("ScoresReady:Passed=1", events);
+			Assert.Contains("ShipFinished=", Fresh.Events);
+			Assert.Contains("ScoresReady:Passed=1", Fresh.Events);
 			Assert.Equal(11f * 2f + 100f * 3f + (60f - Fresh.Get<Timer>("Timer").GetTime()) * 5f, Fresh.Get<SceneManager>("Scene Setup").GetScores().totalScore, 2);
 		}
 
@@ -170,7 +167,7 @@ namespace SpaceGame.Tests {
 			Assert.Empty(ship.engines);
 			Assert.Empty(ship.fuelTanks);
 			Assert.Equal(10f, ship.rigidbody.mass);
-			Assert.Contains("ShipDestroyed=1", events);
+			Assert.Contains("ShipDestroyed=1", Fresh.Events);
 			Assert.True(Fresh.Find("Boom").activeSelf);
 		}
 

@@ -15,17 +15,8 @@ using UnityEngine;
 using Xunit;
 
 namespace SpaceGame.Tests {
-	/// <summary>J20 to J23 and J25: scripted events, tutorials and act 1 scenes, intro and trailer, touch controls, Kongregate.</summary>
+	/// <summary>J20 to J23 and J25: scripted Fresh.Events, tutorials and act 1 scenes, intro and trailer, touch controls, Kongregate.</summary>
 	public class ScriptedEventTests {
-		readonly List<string> events = new List<string>();
-
-		/// <summary>The example's level, built and woken but not yet started, so objects added now hear the mode event.</summary>
-		void Level(LevelModes mode = LevelModes.story) {
-			Fresh.Start();
-			Fresh.Level(mode);
-			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
-		}
-
 		static GenericEventOperation Op(string eventName, GenericEventOperation.eventOperation operation, GameObject target, params string[] arguments) {
 			return new GenericEventOperation { eventName = eventName, operation = operation, targetGameObject = target, arguments = arguments };
 		}
@@ -55,7 +46,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void AListenerTogglesDetachesRetargetsTogglesInputAndEndsTheScene() {
-			Level();
+			Fresh.Recorded();
 			GameObject lamp = Thing("Lamp", 0, 0);
 			GameObject anchor = Thing("Anchor", 0, 0);
 			anchor.AddComponent<FixedJoint>();
@@ -105,13 +96,13 @@ namespace SpaceGame.Tests {
 			Assert.False(player.GetComponent<Ship>().enableInput);
 			GameEventManager.Publish("Done", string.Empty);
 			EngineHost.Frame();
-			Assert.Contains(events, e => e.StartsWith("ScoresReady:"));
+			Assert.Contains(Fresh.Events, e => e.StartsWith("ScoresReady:"));
 			Assert.Equal(TargetTypes.refuel, TargetedObject.StringToTargetTypes("rEfUeL"));
 		}
 
 		[Fact]
 		public void ActAfterEventsActsOnceAllItsEventsHaveFired() {
-			Level();
+			Fresh.Recorded();
 			GameObject door = Thing("Door", 0, 0);
 			GameObject go = Fresh.Obj("AfterEvents");
 			ActAfterEvents after = go.AddComponent<ActAfterEvents>();
@@ -131,7 +122,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void APadCountsDownWhileThePlayerStaysAndPublishesItsName() {
-			Level();
+			Fresh.Recorded();
 			GameObject pad = Fresh.Obj("HoldPad");
 			pad.transform.position = new Vector3(40, 0, 0);
 			pad.AddComponent<BoxCollider>().isTrigger = true;
@@ -152,14 +143,14 @@ namespace SpaceGame.Tests {
 			Assert.Equal(Color.red, pad.GetComponent<MeshRenderer>().material.color);
 			ship.transform.position = new Vector3(40, 0, 0);
 			EngineHost.Seconds(3.1f);
-			Assert.Contains("HoldPad=", events);
+			Assert.Contains("HoldPad=", Fresh.Events);
 			Assert.False(counter.gameObject.activeSelf);
 			Assert.Equal(0, count.timesToRegister);
 		}
 
 		[Fact]
 		public void ModeOnlyObjectsChangeThingsOnTheirModesEventOnly() {
-			Level(LevelModes.fuel);
+			Fresh.Recorded(LevelModes.fuel);
 			GameObject hidden = Fresh.Obj("FuelOnly");
 			Fresh.Obj("Canister", hidden);
 			hidden.AddComponent<ActivateChildrenOnSpecificMode>().modeType = LevelModes.fuel;
@@ -186,7 +177,7 @@ namespace SpaceGame.Tests {
 			Assert.False(other.activeSelf);
 			EngineHost.Frames(2);
 
-			Assert.Contains("MODE:fuel=fuel", events);
+			Assert.Contains("MODE:fuel=fuel", Fresh.Events);
 			Assert.True(hidden.activeSelf);
 			Assert.True(hidden.transform.Find("Canister").gameObject.activeSelf);
 			Assert.False(other.activeSelf);
@@ -208,7 +199,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TutorialsReactToTheirEventsWithTheirTextsAndObjects() {
-			Level();
+			Fresh.Recorded();
 			GameObject text = MainText();
 			tk2dTextMesh mesh = text.GetComponent<tk2dTextMesh>();
 			GameObject right = Fresh.Obj("RightTrigger");
@@ -266,7 +257,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TheStopTutorialWaitsForTheShipToStayStill() {
-			Level();
+			Fresh.Recorded();
 			GameObject text = MainText();
 			GameObject target = Fresh.Obj("Target");
 			GameObject tutorial = Fresh.Obj("Tutorial2");
@@ -288,7 +279,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void ActOneScenesShowTheFinishAndLabelsOnTheirEvents() {
-			Level();
+			Fresh.Recorded();
 			GameObject holder4 = Thing("Holder4", 0, 50);
 			GameObject finish4 = Fresh.Obj("Finish4", holder4);
 			finish4.SetActive(false);
@@ -428,7 +419,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TouchControlsShowByThePrefFeedTheShipAndHideAtTheEnd() {
-			Level();
+			Fresh.Recorded();
 			PlayerPrefs.SetInt("touchEnabled", 1);
 			GameObject container = TouchControls(out TouchControl thrust);
 			EngineHost.Frames(2);
@@ -456,7 +447,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TouchControlsStayHiddenWhenThePrefIsOff() {
-			Level();
+			Fresh.Recorded();
 			PlayerPrefs.SetInt("touchEnabled", 0);
 			GameObject container = TouchControls(out TouchControl thrust);
 			EngineHost.Frames(2);

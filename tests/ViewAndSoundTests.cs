@@ -11,13 +11,6 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J19 and J24: the camera and view effects, and the music and sound players.</summary>
 	public class ViewAndSoundTests {
-		static Ship Play() {
-			Fresh.Start();
-			Fresh.Level(LevelModes.story);
-			EngineHost.Frames(2);
-			return Fresh.Get<Ship>("Player");
-		}
-
 		static GameObject Body(string name, float x, float y) {
 			GameObject go = Fresh.Obj(name);
 			go.transform.position = new Vector3(x, y, 0);
@@ -29,7 +22,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void TheCameraFollowsThePlayerZoomsOutToItsTargetsAndPauses() {
-			Ship ship = Play();
+			Ship ship = Fresh.Play();
 			CameraFollow follow = Fresh.Get<CameraFollow>("Game Camera");
 			Camera cam = Fresh.Get<Camera>("Game Camera");
 			ship.transform.position = new Vector3(10, 5, 0);
@@ -65,7 +58,7 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void AZoomSphereAddsItsAmountWhileEnteredAndReleasesOnExitOrWhenTheObjectIsGone() {
-			Play();
+			Fresh.Play();
 			Camera cam = Fresh.Get<Camera>("Game Camera");
 			Fresh.Get<CameraFollow>("Game Camera").zoomRate = 50f;
 			GameObject sphere = Fresh.Obj("ZoomSphere");

@@ -13,21 +13,10 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J16, J17, J18: gravity, atmosphere, hazards, portals, platforms and links.</summary>
 	public class WorldObjectTests {
-		readonly List<string> events = new List<string>();
-
-		Ship Play() {
-			Fresh.Start();
-			Fresh.Level(LevelModes.story);
-			GameEventManager.Subscribe((name, value) => events.Add(name + "=" + value));
-			EngineHost.Frames(2);
-			Ship ship = Fresh.Get<Ship>("Player");
+		static Ship Play() {
+			Ship ship = Fresh.Play();
 			ship.rigidbody.drag = 0f;
 			return ship;
-		}
-
-		static void Place(Component c, float x, float y) {
-			c.transform.position = new Vector3(x, y, 0);
-			if (c.rigidbody != null) c.rigidbody.velocity = Vector3.zero;
 		}
 
 		static GameObject Body(string name, float x, float y, float mass) {
@@ -112,7 +101,7 @@ namespace SpaceGame.Tests {
 			Assert.True(spawned.GetComponent<ParticleSystem>().emissionRate > 0f);
 
 			low.rigidbody.drag = 3f;
-			Place(low.GetComponent<Rigidbody>(), 40, 0);
+			Fresh.Place(low.GetComponent<Rigidbody>(), 40, 0);
 			EngineHost.Frame();
 			Assert.Equal(0f, low.rigidbody.drag);
 			Assert.Equal(0f, spawned.GetComponent<ParticleSystem>().emissionRate);
@@ -132,11 +121,11 @@ namespace SpaceGame.Tests {
 			boom.explosion = Fresh.Obj("Explosion", mine);
 			boom.explosion.SetActive(false);
 			mine.SetActive(true);
-			Place(ship, 0, 3.5f);
+			Fresh.Place(ship, 0, 3.5f);
 			EngineHost.Frames(2);
 			Assert.True(boom.triggered);
 			Assert.Equal(LayerMask.NameToLayer("Main"), gas.layer);
-			Place(ship, 0, 0);
+			Fresh.Place(ship, 0, 0);
 			EngineHost.Seconds(0.5f);
 			Assert.Equal(0.6f, mine.GetComponent<tk2dSprite>().color.g, 1);
 			Assert.False(boom.explosion.activeSelf);
@@ -235,7 +224,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void TheSunBeamSeesThePlayerUnlessSomethingIsInTheWay() {
 			Ship ship = Play();
-			Place(ship, 0, 40);
+			Fresh.Place(ship, 0, 40);
 			GameObject sun = Fresh.Obj("SunSpot");
 			sun.transform.position = new Vector3(50, 40, 0);
 			sun.AddComponent<SunBurnSpot>();
@@ -265,11 +254,11 @@ namespace SpaceGame.Tests {
 			GameObject exit = Trigger("Exit", 30, 0, 4);
 			exit.AddComponent<Portal>();
 			exit.SetActive(true);
-			Place(ship, 26, 0);
+			Fresh.Place(ship, 26, 0);
 			ship.rigidbody.velocity = new Vector3(50, 0, 0);
 			EngineHost.Frames(2);
 			Assert.True(ship.rigidbody.velocity.x > 60f);
-			Assert.Contains(events, e => e.StartsWith("ScoresReady:"));
+			Assert.Contains(Fresh.Events, e => e.StartsWith("ScoresReady:"));
 		}
 
 		static InGamePortal PortalAt(string name, float x) {
@@ -291,25 +280,25 @@ namespace SpaceGame.Tests {
 			a.gameObject.SetActive(true);
 			b.gameObject.SetActive(true);
 			EngineHost.Frame();
-			Place(ship, 28.5f, 1);
+			Fresh.Place(ship, 28.5f, 1);
 			EngineHost.Frame();
 			Assert.Equal(new Vector3(61.5f, -1, 0), ship.transform.position);
 			Assert.Equal(5f, a.waitTime, 1);
 			Assert.Equal(5f, b.waitTime, 1);
 			Assert.True(b.GetComponent<AudioSource>().isPlaying);
 
-			Place(ship, 88.5f, 1);
+			Fresh.Place(ship, 88.5f, 1);
 			EngineHost.Frame();
-			Place(ship, 58.5f, 1);
+			Fresh.Place(ship, 58.5f, 1);
 			EngineHost.Frame();
 			Assert.Equal(new Vector3(58.5f, 1, 0), ship.transform.position);
 			EngineHost.Seconds(5f);
 			Assert.Equal(0f, a.waitTime);
 			Assert.Equal(20f, a.transform.Find("CoolEffect").Find("Big Star PS").GetComponent<ParticleSystem>().emissionRate);
 
-			Place(ship, 88.5f, 1);
+			Fresh.Place(ship, 88.5f, 1);
 			EngineHost.Frame();
-			Place(ship, 58.5f, 1);
+			Fresh.Place(ship, 58.5f, 1);
 			EngineHost.Frame();
 			// Inverted in x at the partner: (60 - 58.5) flipped, added to 30.
 			Assert.Equal(new Vector3(28.5f, -1, 0), ship.transform.position);
@@ -337,12 +326,12 @@ namespace SpaceGame.Tests {
 			sphere.pullMax = 500f;
 			root.SetActive(true);
 
-			Place(ship, 40, 7);
+			Fresh.Place(ship, 40, 7);
 			EngineHost.Frames(3);
 			Assert.True(ship.rigidbody.velocity.y < 0f);
-			Place(ship, 40, 2.5f);
+			Fresh.Place(ship, 40, 2.5f);
 			EngineHost.Frame();
-			Assert.Contains("Docked=Dock", events);
+			Assert.Contains("Docked=Dock", Fresh.Events);
 			Assert.Equal(Color.green, platform.GetComponent<tk2dSprite>().color);
 			Assert.False(sphere.enabled);
 			FixedJoint joint = root.GetComponent<FixedJoint>();
