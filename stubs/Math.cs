@@ -166,7 +166,7 @@ namespace UnityEngine {
 		/// <summary>Whole numbers: min included, max excluded.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
 		/// <summary>Floats: both ends included.</summary>
-		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + generator.Next(0, 1 << 24) / (float)((1 << 24) - 1) * (max - min); }
 		public static Vector3 insideUnitSphere {
 			get {
 				while (true) {
