@@ -43,7 +43,8 @@ namespace SpaceGame.Example {
 
 		static AudioClip Clip(string name) { return EngineHost.Clip(name, 0.2f); }
 
-		static GameObject Obj(string name, GameObject parent = null, string tag = null) {
+		/// <summary>A scene object: a root is built inactive, a child sits at its parent's origin.</summary>
+		public static GameObject Obj(string name, GameObject parent = null, string tag = null) {
 			GameObject go = new GameObject(name);
 			if (parent == null) go.SetActive(false);
 			else {
@@ -66,7 +67,7 @@ namespace SpaceGame.Example {
 		}
 
 		/// <summary>A menu row: an object with a UI item and its "&lt;name&gt;Text" label.</summary>
-		static GameObject Row(string name, GameObject parent, string text, float y) {
+		public static GameObject Row(string name, GameObject parent, string text, float y) {
 			GameObject row = At(Obj(name, parent), 0, y);
 			row.AddComponent<tk2dUIItem>();
 			Text(name + "Text", row, text);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SpaceGame.Example;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
 using SpaceGame.GameSetup;
@@ -108,17 +109,15 @@ namespace SpaceGame.Tests {
 		public void EndLevelMenuGradesTheScoresAndGoesOn() {
 			Ship ship = Fresh.Play();
 			Fresh.Finish(ship);
-			GameObject end = Fresh.Obj("endLevelMenu");
+			GameObject end = Scenes.Obj("endLevelMenu");
 			foreach (string row in new[] { "restartSelect", "levelSelect", "nextSelect" }) {
-				GameObject button = Fresh.Obj(row, end);
-				button.AddComponent<tk2dUIItem>();
-				Fresh.Obj(row + "Text", button).AddComponent<tk2dTextMesh>();
+				Scenes.Row(row, end, string.Empty, 0);
 			}
-			Fresh.Obj("nextSelect", end).SetActive(false);
-			Fresh.Obj("ScoreCategories", end).AddComponent<tk2dTextMesh>();
-			Fresh.Obj("ScoreValues", end).AddComponent<tk2dTextMesh>();
-			Fresh.Obj("selector", end).AddComponent<tk2dSprite>();
-			GameObject stamp = Fresh.Obj("stamp", end);
+			end.transform.FindChild("nextSelect").gameObject.SetActive(false);
+			Scenes.Obj("ScoreCategories", end).AddComponent<tk2dTextMesh>();
+			Scenes.Obj("ScoreValues", end).AddComponent<tk2dTextMesh>();
+			Scenes.Obj("selector", end).AddComponent<tk2dSprite>();
+			GameObject stamp = Scenes.Obj("stamp", end);
 			stamp.AddComponent<tk2dTextMesh>();
 			stamp.SetActive(false);
 			EndLevelMenu menu = end.AddComponent<EndLevelMenu>();
@@ -168,13 +167,11 @@ namespace SpaceGame.Tests {
 		}
 
 		static void InLevelMenuIn() {
-			GameObject menu = Fresh.Obj("inLevelMenu");
+			GameObject menu = Scenes.Obj("inLevelMenu");
 			foreach (string row in new[] { "restartSelect", "levelSelect", "quitSelect" }) {
-				GameObject button = Fresh.Obj(row, menu);
-				button.AddComponent<tk2dUIItem>();
-				Fresh.Obj(row + "Text", button).AddComponent<tk2dTextMesh>();
+				Scenes.Row(row, menu, string.Empty, 0);
 			}
-			Fresh.Obj("selector", menu).AddComponent<tk2dSprite>();
+			Scenes.Obj("selector", menu).AddComponent<tk2dSprite>();
 			menu.AddComponent<InLevelMenu>();
 			menu.SetActive(true);
 			EngineHost.Frame();
@@ -228,7 +225,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void AStatPadCanOverwriteAndCountsPlayerCollisions() {
 			Ship ship = Fresh.Play();
-			GameObject pad = Fresh.Obj("Bumper");
+			GameObject pad = Scenes.Obj("Bumper");
 			pad.transform.position = new Vector3(30, 0, 0);
 			pad.AddComponent<BoxCollider>();
 			AddStat stat = pad.AddComponent<AddStat>();

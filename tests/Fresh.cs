@@ -118,12 +118,15 @@ namespace SpaceGame.Tests {
 
 		public static T Get<T>(string name) where T : class { return GameObject.Find(name).GetComponent<T>(); }
 
-		/// <summary>An object built inactive, given its parts, then activated by the caller.</summary>
-		public static GameObject Obj(string name, GameObject parent = null, string tag = null) {
-			GameObject go = new GameObject(name);
-			if (parent == null) go.SetActive(false);
-			else { go.transform.parent = parent.transform; go.transform.localPosition = Vector3.zero; }
-			if (tag != null) go.tag = tag;
+		/// <summary>A free body at rest on the Main layer, built inactive.</summary>
+		public static GameObject Body(string name, float x, float y, float mass = 1f) {
+			GameObject go = Scenes.Obj(name);
+			go.transform.position = new Vector3(x, y, 0);
+			Rigidbody rb = go.AddComponent<Rigidbody>();
+			rb.mass = mass;
+			rb.useGravity = false;
+			go.AddComponent<SphereCollider>();
+			go.layer = LayerMask.NameToLayer("Main");
 			return go;
 		}
 	}

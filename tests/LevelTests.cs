@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SpaceGame.Example;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
 using SpaceGame.GameSetup;
@@ -43,7 +44,7 @@ namespace SpaceGame.Tests {
 			EngineHost.Seconds(1f);
 			Assert.True(ship.fuel > 52f);
 
-			GameObject launcher = Fresh.Obj("Launcher", null, "Launcher");
+			GameObject launcher = Scenes.Obj("Launcher", null, "Launcher");
 			launcher.transform.position = new Vector3(30, 0, 0);
 			launcher.AddComponent<BoxCollider>().isTrigger = true;
 			launcher.SetActive(true);
@@ -108,7 +109,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void LevelRunScoresTheFinishSavesItAndUnlocksTheNextLevelAndModes() {
 			Ship ship = Fresh.Play();
-			GameObject expense = Fresh.Obj("Expense");
+			GameObject expense = Scenes.Obj("Expense");
 			OneTimeExpense fine = expense.AddComponent<OneTimeExpense>();
 			fine.expenseName = "Parking";
 			fine.expenseValue = -20f;
@@ -227,7 +228,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void TheTimeBonusCountsSecondsLeftAndIsNotNegative() {
 			Fresh.Start();
-			GameObject go = Fresh.Obj("Timer");
+			GameObject go = Scenes.Obj("Timer");
 			Timer timer = go.AddComponent<Timer>();
 			timer.targetTime = 60f;
 			timer.bonusPerSecond = 2f;

@@ -300,10 +300,10 @@ namespace SpaceGame.Tests {
 		public void AdjustVolumeScalesASourceAtAwake() {
 			Fresh.Start();
 			PlayerPrefs.SetFloat("SEVolume", 0.5f);
-			GameObject effect = Fresh.Obj("effect");
+			GameObject effect = Scenes.Obj("effect");
 			effect.AddComponent<AudioSource>().volume = 0.8f;
 			effect.AddComponent<SpaceGame.Menus.AdjustVolume>();
-			GameObject music = Fresh.Obj("music");
+			GameObject music = Scenes.Obj("music");
 			music.AddComponent<AudioSource>().volume = 0.8f;
 			music.AddComponent<SpaceGame.Menus.AdjustVolume>().type = SpaceGame.Menus.AdjustVolume.SoundType.music;
 			effect.SetActive(true);

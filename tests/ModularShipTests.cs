@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SpaceGame.Example;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
 using SpaceGame.GameSetup;
@@ -15,7 +16,7 @@ namespace SpaceGame.Tests {
 		Hull hull;
 
 		static GameObject Part(string name, GameObject parent, float y) {
-			GameObject part = Fresh.Obj(name, parent);
+			GameObject part = Scenes.Obj(name, parent);
 			part.transform.localPosition = new Vector3(0, y, 0);
 			BoxCollider box = part.AddComponent<BoxCollider>();
 			box.size = new Vector3(2, 1, 1);
@@ -24,11 +25,11 @@ namespace SpaceGame.Tests {
 
 		static Engine EnginePart(string name, GameObject parent, float y) {
 			GameObject go = Part(name, parent, y);
-			GameObject flame = Fresh.Obj("Flame", go);
+			GameObject flame = Scenes.Obj("Flame", go);
 			flame.AddComponent<AudioSource>().clip = EngineHost.Clip("thrust", 1f);
-			Fresh.Obj("InnerCore", flame).AddComponent<ParticleSystem>();
-			Fresh.Obj("DustTrigger", flame).AddComponent<ParticleSystem>();
-			Fresh.Obj("EffectTrigger", flame);
+			Scenes.Obj("InnerCore", flame).AddComponent<ParticleSystem>();
+			Scenes.Obj("DustTrigger", flame).AddComponent<ParticleSystem>();
+			Scenes.Obj("EffectTrigger", flame);
 			Engine engine = go.AddComponent<Engine>();
 			engine.forwardAcceleration = 1000f;
 			engine.fuelRate = 10f;
@@ -53,7 +54,7 @@ namespace SpaceGame.Tests {
 			classic.tag = "Untagged";
 			classic.SetActive(false);
 
-			GameObject go = Fresh.Obj("Modular", null, "Player");
+			GameObject go = Scenes.Obj("Modular", null, "Player");
 			go.AddComponent<Rigidbody>();
 			main = EnginePart("MainEngine", go, -2);
 			left = EnginePart("LeftEngine", go, -3);
@@ -64,7 +65,7 @@ namespace SpaceGame.Tests {
 			hull.health.healthMax = hull.health.health = 50f;
 			GameObject gear = Part("LandingGear", go, -4);
 			gear.tag = "LandingGear";
-			GameObject boom = Fresh.Obj("Boom", go);
+			GameObject boom = Scenes.Obj("Boom", go);
 			boom.SetActive(false);
 			ship = go.AddComponent<ShipControls>();
 			ship.mass = 10f;
@@ -96,7 +97,7 @@ namespace SpaceGame.Tests {
 
 			ship.transform.position = new Vector3(-15, 4, 0);
 			ship.rigidbody.velocity = Vector3.zero;
-			GameObject pad = Fresh.Obj("Pad");
+			GameObject pad = Scenes.Obj("Pad");
 			pad.transform.position = new Vector3(-15, 0, 0);
 			pad.AddComponent<Refuel>().fuelPerSecond = 50f;
 			pad.GetComponent<BoxCollider>().isTrigger = true;
@@ -116,7 +117,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void PartsTakeDamageAboveTheirSoakAndLeaveTheShipWhenDestroyed() {
 			Build();
-			GameObject wall = Fresh.Obj("Wall");
+			GameObject wall = Scenes.Obj("Wall");
 			wall.transform.position = new Vector3(0, 10, 0);
 			wall.AddComponent<BoxCollider>().size = new Vector3(10, 1, 1);
 			wall.SetActive(true);
@@ -143,7 +144,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void NoDamageContactsAreIgnored() {
 			Build();
-			GameObject soft = Fresh.Obj("Cushion", null, "NoDamage");
+			GameObject soft = Scenes.Obj("Cushion", null, "NoDamage");
 			soft.transform.position = new Vector3(0, 10, 0);
 			soft.AddComponent<BoxCollider>().size = new Vector3(10, 1, 1);
 			soft.SetActive(true);
@@ -204,7 +205,7 @@ namespace SpaceGame.Tests {
 		public void ScriptedActionsFireTheMatchingEngines() {
 			Build();
 			ship.shipMovement.enableInput = false;
-			GameObject script = Fresh.Obj("Script", ship.gameObject);
+			GameObject script = Scenes.Obj("Script", ship.gameObject);
 			script.SetActive(false);
 			ScriptedMovement movement = script.AddComponent<ScriptedMovement>();
 			movement.actions = new List<ScriptedAction> { new ScriptedAction { actionType = ScriptedActionType.left, startTime = 100f, duration = 5f } };

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
+using SpaceGame.Example;
 using SpaceGame.Cam;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
@@ -22,7 +23,7 @@ namespace SpaceGame.Tests {
 		}
 
 		static GameObject Thing(string name, float x, float y) {
-			GameObject go = Fresh.Obj(name);
+			GameObject go = Scenes.Obj(name);
 			go.transform.position = new Vector3(x, y, 0);
 			go.SetActive(true);
 			return go;
@@ -52,7 +53,7 @@ namespace SpaceGame.Tests {
 			anchor.AddComponent<FixedJoint>();
 			GameObject beacon = Thing("Beacon", 0, 60);
 			GameObject player = Fresh.Find("Player");
-			GameObject listenerGO = Fresh.Obj("Listener");
+			GameObject listenerGO = Scenes.Obj("Listener");
 			GenericGameEventListener listener = listenerGO.AddComponent<GenericGameEventListener>();
 			listener.operations = new List<GenericEventOperation> {
 				Op("Switch", GenericEventOperation.eventOperation.toggle, lamp),
@@ -104,7 +105,7 @@ namespace SpaceGame.Tests {
 		public void ActAfterEventsActsOnceAllItsEventsHaveFired() {
 			Fresh.Recorded();
 			GameObject door = Thing("Door", 0, 0);
-			GameObject go = Fresh.Obj("AfterEvents");
+			GameObject go = Scenes.Obj("AfterEvents");
 			ActAfterEvents after = go.AddComponent<ActAfterEvents>();
 			after.eventsNeedingFired = new List<string> { "KeyA", "KeyB" };
 			after.targetOperations = new List<GenericEventOperation> { Op("", GenericEventOperation.eventOperation.toggle, door) };
@@ -123,12 +124,12 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void APadCountsDownWhileThePlayerStaysAndPublishesItsName() {
 			Fresh.Recorded();
-			GameObject pad = Fresh.Obj("HoldPad");
+			GameObject pad = Scenes.Obj("HoldPad");
 			pad.transform.position = new Vector3(40, 0, 0);
 			pad.AddComponent<BoxCollider>().isTrigger = true;
 			pad.GetComponent<BoxCollider>().size = new Vector3(6, 6, 1);
 			pad.AddComponent<MeshRenderer>();
-			tk2dTextMesh counter = Fresh.Obj("Counter", pad).AddComponent<tk2dTextMesh>();
+			tk2dTextMesh counter = Scenes.Obj("Counter", pad).AddComponent<tk2dTextMesh>();
 			CountWhileTriggered count = pad.AddComponent<CountWhileTriggered>();
 			count.counterText = counter;
 			pad.SetActive(true);
@@ -151,23 +152,23 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ModeOnlyObjectsChangeThingsOnTheirModesEventOnly() {
 			Fresh.Recorded(LevelModes.fuel);
-			GameObject hidden = Fresh.Obj("FuelOnly");
-			Fresh.Obj("Canister", hidden);
+			GameObject hidden = Scenes.Obj("FuelOnly");
+			Scenes.Obj("Canister", hidden);
 			hidden.AddComponent<ActivateChildrenOnSpecificMode>().modeType = LevelModes.fuel;
-			GameObject other = Fresh.Obj("TimeOnly");
-			Fresh.Obj("Clock", other);
+			GameObject other = Scenes.Obj("TimeOnly");
+			Scenes.Obj("Clock", other);
 			other.AddComponent<ActivateChildrenOnSpecificMode>().modeType = LevelModes.time;
-			GameObject camera = Fresh.Obj("CameraRule");
+			GameObject camera = Scenes.Obj("CameraRule");
 			AlterCameraOnSpecificMode alterCamera = camera.AddComponent<AlterCameraOnSpecificMode>();
 			alterCamera.modeType = LevelModes.fuel;
 			alterCamera.forceZoomDynamically = true;
 			alterCamera.zoomMax = 40f;
-			GameObject crate = Fresh.Obj("Crate");
+			GameObject crate = Scenes.Obj("Crate");
 			crate.AddComponent<Rigidbody>().useGravity = false;
 			AlterRigidbodyOnSpecificMode heavy = crate.AddComponent<AlterRigidbodyOnSpecificMode>();
 			heavy.modeType = LevelModes.fuel;
 			heavy.mass = 9f;
-			GameObject shipRule = Fresh.Obj("ShipRule");
+			GameObject shipRule = Scenes.Obj("ShipRule");
 			AlterShipOnSpecificMode alterShip = shipRule.AddComponent<AlterShipOnSpecificMode>();
 			alterShip.modeType = LevelModes.fuel;
 			alterShip.fuel = 10f;
@@ -191,7 +192,7 @@ namespace SpaceGame.Tests {
 		}
 
 		static GameObject MainText() {
-			GameObject text = Fresh.Obj("MainText");
+			GameObject text = Scenes.Obj("MainText");
 			text.AddComponent<tk2dTextMesh>();
 			text.SetActive(true);
 			return text;
@@ -202,11 +203,11 @@ namespace SpaceGame.Tests {
 			Fresh.Recorded();
 			GameObject text = MainText();
 			tk2dTextMesh mesh = text.GetComponent<tk2dTextMesh>();
-			GameObject right = Fresh.Obj("RightTrigger");
-			GameObject target = Fresh.Obj("Target");
-			GameObject rightPlatform = Fresh.Obj("RightPlatform"), leftPlatform = Fresh.Obj("LeftPlatform");
-			GameObject finish = Fresh.Obj("Finish5"), bottom = Thing("Bottom", 0, 0);
-			GameObject tutorials = Fresh.Obj("Tutorials");
+			GameObject right = Scenes.Obj("RightTrigger");
+			GameObject target = Scenes.Obj("Target");
+			GameObject rightPlatform = Scenes.Obj("RightPlatform"), leftPlatform = Scenes.Obj("LeftPlatform");
+			GameObject finish = Scenes.Obj("Finish5"), bottom = Thing("Bottom", 0, 0);
+			GameObject tutorials = Scenes.Obj("Tutorials");
 			tutorials.AddComponent<Tutorial1>().rightTrigger = right;
 			tutorials.AddComponent<Tutorial3>();
 			Tutorial3_1 t31 = tutorials.AddComponent<Tutorial3_1>();
@@ -259,8 +260,8 @@ namespace SpaceGame.Tests {
 		public void TheStopTutorialWaitsForTheShipToStayStill() {
 			Fresh.Recorded();
 			GameObject text = MainText();
-			GameObject target = Fresh.Obj("Target");
-			GameObject tutorial = Fresh.Obj("Tutorial2");
+			GameObject target = Scenes.Obj("Target");
+			GameObject tutorial = Scenes.Obj("Tutorial2");
 			tutorial.AddComponent<Tutorial2>().target = target;
 			tutorial.SetActive(true);
 			EngineHost.Frames(2);
@@ -281,13 +282,13 @@ namespace SpaceGame.Tests {
 		public void ActOneScenesShowTheFinishAndLabelsOnTheirEvents() {
 			Fresh.Recorded();
 			GameObject holder4 = Thing("Holder4", 0, 50);
-			GameObject finish4 = Fresh.Obj("Finish4", holder4);
+			GameObject finish4 = Scenes.Obj("Finish4", holder4);
 			finish4.SetActive(false);
-			GameObject land = Fresh.Obj("LandText");
+			GameObject land = Scenes.Obj("LandText");
 			land.AddComponent<tk2dTextMesh>();
-			GameObject finish5 = Fresh.Obj("Finish5");
-			GameObject flee = Fresh.Obj("FleeText");
-			GameObject scenes = Fresh.Obj("Scenes");
+			GameObject finish5 = Scenes.Obj("Finish5");
+			GameObject flee = Scenes.Obj("FleeText");
+			GameObject scenes = Scenes.Obj("Scenes");
 			Act1Scene4 s4 = scenes.AddComponent<Act1Scene4>();
 			s4.finish = finish4;
 			s4.landTextMesh = land;
@@ -342,7 +343,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void TheFinalFrontierZoomsPansAndSwitchesMusicAtTwentySeconds() {
 			Fresh.Start();
-			GameObject cam = Fresh.Obj("Main Camera", null, "MainCamera");
+			GameObject cam = Scenes.Obj("Main Camera", null, "MainCamera");
 			cam.AddComponent<Camera>();
 			FinalFrontier shot = cam.AddComponent<FinalFrontier>();
 			shot.bgMusic1 = EngineHost.Clip("space", 60f);
@@ -389,7 +390,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void NumberKeysSwitchTheTrailerAnimations() {
 			Fresh.Start();
-			GameObject go = Fresh.Obj("Trailer");
+			GameObject go = Scenes.Obj("Trailer");
 			TrailerAnimationController controller = go.AddComponent<TrailerAnimationController>();
 			GameObject[] anims = new GameObject[7];
 			for (int i = 0; i < 7; i++) {
@@ -405,13 +406,13 @@ namespace SpaceGame.Tests {
 		}
 
 		static GameObject TouchControls(out TouchControl thrust) {
-			GameObject container = Fresh.Obj("TouchControls");
-			GameObject button = Fresh.Obj("ThrustButton", container);
+			GameObject container = Scenes.Obj("TouchControls");
+			GameObject button = Scenes.Obj("ThrustButton", container);
 			thrust = button.AddComponent<TouchControl>();
 			thrust.shipControl = SpaceGame.Menus.TouchControls.ShipControls.thrust;
-			Fresh.Obj("LeftButton", container).AddComponent<TouchControl>().shipControl = SpaceGame.Menus.TouchControls.ShipControls.left;
+			Scenes.Obj("LeftButton", container).AddComponent<TouchControl>().shipControl = SpaceGame.Menus.TouchControls.ShipControls.left;
 			container.SetActive(true);
-			GameObject toggle = Fresh.Obj("Toggle");
+			GameObject toggle = Scenes.Obj("Toggle");
 			toggle.AddComponent<ToggleTouchControls>().touchControlContainer = container;
 			toggle.SetActive(true);
 			return container;
@@ -459,7 +460,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void TheKongregateLoginStringIsRead() {
 			Fresh.Start();
-			GameObject go = Fresh.Obj("Kongregate");
+			GameObject go = Scenes.Obj("Kongregate");
 			KongregateAPI api = go.AddComponent<KongregateAPI>();
 			go.SetActive(true);
 			go.SendMessage("OnKongregateAPILoaded", "42|pilot|token-7");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SpaceGame.Example;
 using SpaceGame.Cam;
 using SpaceGame.Effects;
 using SpaceGame.Events;
@@ -11,15 +12,6 @@ using Xunit;
 namespace SpaceGame.Tests {
 	/// <summary>J19 and J24: the camera and view effects, and the music and sound players.</summary>
 	public class ViewAndSoundTests {
-		static GameObject Body(string name, float x, float y) {
-			GameObject go = Fresh.Obj(name);
-			go.transform.position = new Vector3(x, y, 0);
-			go.AddComponent<Rigidbody>().useGravity = false;
-			go.AddComponent<SphereCollider>();
-			go.layer = LayerMask.NameToLayer("Main");
-			return go;
-		}
-
 		[Fact]
 		public void TheCameraFollowsThePlayerZoomsOutToItsTargetsAndPauses() {
 			Ship ship = Fresh.Play();
@@ -34,7 +26,7 @@ namespace SpaceGame.Tests {
 			follow.zoomDistanceRatio = 1f;
 			follow.zoomMin = 5f;
 			follow.zoomRate = 50f;
-			GameObject target = Fresh.Obj("Target");
+			GameObject target = Scenes.Obj("Target");
 			target.transform.position = new Vector3(10, 35, 0);
 			target.SetActive(true);
 			follow.AddTarget(target, TargetTypes.land, true);
@@ -61,12 +53,12 @@ namespace SpaceGame.Tests {
 			Fresh.Play();
 			Camera cam = Fresh.Get<Camera>("Game Camera");
 			Fresh.Get<CameraFollow>("Game Camera").zoomRate = 50f;
-			GameObject sphere = Fresh.Obj("ZoomSphere");
+			GameObject sphere = Scenes.Obj("ZoomSphere");
 			sphere.transform.position = new Vector3(50, 0, 0);
 			sphere.AddComponent<SphereCollider>().radius = 5f;
 			sphere.GetComponent<SphereCollider>().isTrigger = true;
 			sphere.AddComponent<ZoomSphere>().zoomAmount = 10f;
-			GameObject rock = Body("Rock", 50, 20);
+			GameObject rock = Fresh.Body("Rock", 50, 20);
 			sphere.SetActive(true);
 			rock.SetActive(true);
 			EngineHost.Frame();
@@ -89,7 +81,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ShakeJittersInThePlaneAndDecaysBack() {
 			Fresh.Start();
-			GameObject cam = Fresh.Obj("Camera");
+			GameObject cam = Scenes.Obj("Camera");
 			cam.transform.position = new Vector3(0, 0, -10);
 			Shake shake = cam.AddComponent<Shake>();
 			cam.SetActive(true);
@@ -109,15 +101,15 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ParallaxLayersMoveAgainstTheMotion() {
 			Fresh.Start();
-			GameObject player = Body("Player", 0, 0);
+			GameObject player = Fresh.Body("Player", 0, 0);
 			player.tag = "Player";
-			GameObject far = Fresh.Obj("Stars", null, "Parallax");
+			GameObject far = Scenes.Obj("Stars", null, "Parallax");
 			far.layer = 11;
 			far.transform.position = new Vector3(0, 0, 10);
-			GameObject other = Fresh.Obj("Cloud", null, "Parallax");
-			GameObject bg = Fresh.Obj("Background");
+			GameObject other = Scenes.Obj("Cloud", null, "Parallax");
+			GameObject bg = Scenes.Obj("Background");
 			bg.AddComponent<ParallaxBG>().parallaxFactor = 0.5f;
-			GameObject cam = Fresh.Obj("Game Camera");
+			GameObject cam = Scenes.Obj("Game Camera");
 			cam.AddComponent<Parallax>();
 			foreach (GameObject go in new[] { player, far, other, bg, cam }) go.SetActive(true);
 			EngineHost.Frame();
@@ -133,9 +125,9 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void SpaceDustRidesAheadOfTheShipAndEmitsBySpeed() {
 			Fresh.Start();
-			GameObject player = Body("Player", 0, 0);
+			GameObject player = Fresh.Body("Player", 0, 0);
 			player.tag = "Player";
-			GameObject dust = Fresh.Obj("SpaceDust");
+			GameObject dust = Scenes.Obj("SpaceDust");
 			dust.AddComponent<ParticleSystem>();
 			dust.AddComponent<SpaceDust>();
 			player.SetActive(true);
@@ -154,15 +146,15 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void DustBurstsWhereParticlesHitAndSkipsThePlayer() {
 			Fresh.Start();
-			GameObject player = Body("Player", 0, 0);
+			GameObject player = Fresh.Body("Player", 0, 0);
 			player.tag = "Player";
-			Fresh.Obj("DustEffect", player).AddComponent<ParticleSystem>();
-			GameObject rock = Body("Rock", 20, 0);
-			GameObject effect = Fresh.Obj("DustEffect", rock);
+			Scenes.Obj("DustEffect", player).AddComponent<ParticleSystem>();
+			GameObject rock = Fresh.Body("Rock", 20, 0);
+			GameObject effect = Scenes.Obj("DustEffect", rock);
 			effect.AddComponent<ParticleSystem>().startLifetime = 1f;
 			effect.SetActive(false);
-			GameObject bare = Body("Bare", 40, 0);
-			GameObject thruster = Fresh.Obj("Thruster");
+			GameObject bare = Fresh.Body("Bare", 40, 0);
+			GameObject thruster = Scenes.Obj("Thruster");
 			ParticleSystem flame = thruster.AddComponent<ParticleSystem>();
 			thruster.AddComponent<Dust>();
 			foreach (GameObject go in new[] { player, rock, bare, thruster }) go.SetActive(true);
@@ -236,9 +228,9 @@ namespace SpaceGame.Tests {
 		public void HitSoundsScaleWithImpactAndVaryThePitch() {
 			Fresh.Start();
 			PlayerPrefs.SetFloat("SEVolume", 0.8f);
-			GameObject wall = Fresh.Obj("Wall");
+			GameObject wall = Scenes.Obj("Wall");
 			wall.AddComponent<BoxCollider>().size = new Vector3(1, 20, 1);
-			GameObject can = Body("Can", -2.2f, 0);
+			GameObject can = Fresh.Body("Can", -2.2f, 0);
 			can.AddComponent<AudioSource>().clip = EngineHost.Clip("clank", 1f);
 			PlaySoundOnHit hit = can.AddComponent<PlaySoundOnHit>();
 			hit.pitchOffsetMin = 0.1f;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SpaceGame.Example;
 using SpaceGame.Anim;
 using SpaceGame.Effects;
 using SpaceGame.Events;
@@ -19,18 +20,8 @@ namespace SpaceGame.Tests {
 			return ship;
 		}
 
-		static GameObject Body(string name, float x, float y, float mass) {
-			GameObject go = Fresh.Obj(name);
-			go.transform.position = new Vector3(x, y, 0);
-			Rigidbody rb = go.AddComponent<Rigidbody>();
-			rb.mass = mass;
-			rb.useGravity = false;
-			go.AddComponent<SphereCollider>();
-			return go;
-		}
-
 		static GameObject Trigger(string name, float x, float y, float size) {
-			GameObject go = Fresh.Obj(name);
+			GameObject go = Scenes.Obj(name);
 			go.transform.position = new Vector3(x, y, 0);
 			BoxCollider box = go.AddComponent<BoxCollider>();
 			box.size = new Vector3(size, size, 1);
@@ -41,14 +32,14 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ParticipantsPullByMassAndDistanceAndCentresOfMassOffsetThePull() {
 			Fresh.Start();
-			GameObject planet = Body("Planet", 0, 0, 100);
-			GameObject marker = Fresh.Obj("HasGravity", planet, "GravityParticipant");
+			GameObject planet = Fresh.Body("Planet", 0, 0, 100);
+			GameObject marker = Scenes.Obj("HasGravity", planet, "GravityParticipant");
 			marker.AddComponent<CenterOfMass>().position = new Vector3(10, 0, 0);
-			GameObject rock = Body("Rock", 10, 10, 1);
-			Fresh.Obj("HasLimitedGravity", rock, "GravityParticipant");
-			GameObject far = Body("Far", 10, 20, 1);
-			Fresh.Obj("HasLimitedGravity", far, "GravityParticipant");
-			GameObject gravityGO = Fresh.Obj("Gravity");
+			GameObject rock = Fresh.Body("Rock", 10, 10, 1);
+			Scenes.Obj("HasLimitedGravity", rock, "GravityParticipant");
+			GameObject far = Fresh.Body("Far", 10, 20, 1);
+			Scenes.Obj("HasLimitedGravity", far, "GravityParticipant");
+			GameObject gravityGO = Scenes.Obj("Gravity");
 			Gravity gravity = gravityGO.AddComponent<Gravity>();
 			gravity.gravConstant = 10f;
 			planet.SetActive(true);
@@ -73,18 +64,18 @@ namespace SpaceGame.Tests {
 		public void AnAtmosphereDragsMoreNearTheSurfaceAndItsEffectFadesOnExit() {
 			Fresh.Start();
 			Physics.gravity = Vector3.zero;
-			GameObject planet = Fresh.Obj("Planet");
+			GameObject planet = Scenes.Obj("Planet");
 			planet.AddComponent<SphereCollider>().radius = 10f;
-			GameObject air = Fresh.Obj("Atmosphere", planet);
+			GameObject air = Scenes.Obj("Atmosphere", planet);
 			air.AddComponent<SphereCollider>().radius = 20f;
 			air.GetComponent<SphereCollider>().isTrigger = true;
 			air.AddComponent<Rigidbody>().isKinematic = true;
-			GameObject effect = Fresh.Obj("AtmosphereEffect", air);
+			GameObject effect = Scenes.Obj("AtmosphereEffect", air);
 			effect.AddComponent<ParticleSystem>().duration = 1f;
 			effect.SetActive(false);
 			air.AddComponent<Atmosphere>();
-			GameObject low = Body("Low", 0, 12, 1);
-			GameObject high = Body("High", 0, -18, 1);
+			GameObject low = Fresh.Body("Low", 0, 12, 1);
+			GameObject high = Fresh.Body("High", 0, -18, 1);
 			planet.SetActive(true);
 			low.SetActive(true);
 			high.SetActive(true);
@@ -112,13 +103,13 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void AGasMineArmsFadesExplodesAndPushesAndDamagesThePlayer() {
 			Ship ship = Play();
-			GameObject mine = Fresh.Obj("Mine");
+			GameObject mine = Scenes.Obj("Mine");
 			mine.transform.position = new Vector3(0, 5, 0);
 			mine.AddComponent<tk2dSprite>();
-			GameObject gas = Fresh.Obj("Gas", mine);
+			GameObject gas = Scenes.Obj("Gas", mine);
 			gas.AddComponent<SphereCollider>().isTrigger = true;
 			BoomGas boom = gas.AddComponent<BoomGas>();
-			boom.explosion = Fresh.Obj("Explosion", mine);
+			boom.explosion = Scenes.Obj("Explosion", mine);
 			boom.explosion.SetActive(false);
 			mine.SetActive(true);
 			Fresh.Place(ship, 0, 3.5f);
@@ -141,10 +132,10 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void AMissileHomesExplodesDamagesAndFliesAgainAfterReset() {
 			Ship ship = Play();
-			GameObject go = Body("Missile", 2, -10, 1);
+			GameObject go = Fresh.Body("Missile", 2, -10, 1);
 			go.AddComponent<MeshRenderer>();
-			Fresh.Obj("boom", go).SetActive(false);
-			Fresh.Obj("flame", go).SetActive(false);
+			Scenes.Obj("boom", go).SetActive(false);
+			Scenes.Obj("flame", go).SetActive(false);
 			Missile missile = go.AddComponent<Missile>();
 			missile.thrust = 2000f;
 			missile.flameDelay = 0.1f;
@@ -169,15 +160,15 @@ namespace SpaceGame.Tests {
 		}
 
 		static GameObject Shot() {
-			GameObject shot = Body("Shot", 0, 0, 1);
-			Fresh.Obj("HasGravity", shot);
+			GameObject shot = Fresh.Body("Shot", 0, 0, 1);
+			Scenes.Obj("HasGravity", shot);
 			return shot;
 		}
 
 		[Fact]
 		public void AShooterFiresOnTimeRegistersGravityAndReusesItsPool() {
 			Play();
-			GameObject go = Fresh.Obj("Shooter");
+			GameObject go = Scenes.Obj("Shooter");
 			go.transform.position = new Vector3(40, 0, 0);
 			ObjectShooter shooter = go.AddComponent<ObjectShooter>();
 			shooter.objectToShoot = Shot();
@@ -206,7 +197,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ShootersWaitForTheirGoWordAndRandomShootersAimWithinTheirAngles() {
 			Play();
-			GameObject go = Fresh.Obj("Shooter");
+			GameObject go = Scenes.Obj("Shooter");
 			ObjectRandomShooter shooter = go.AddComponent<ObjectRandomShooter>();
 			shooter.objectToShoot = Shot();
 			shooter.shotForce = 50f;
@@ -225,7 +216,7 @@ namespace SpaceGame.Tests {
 		public void TheSunBeamSeesThePlayerUnlessSomethingIsInTheWay() {
 			Ship ship = Play();
 			Fresh.Place(ship, 0, 40);
-			GameObject sun = Fresh.Obj("SunSpot");
+			GameObject sun = Scenes.Obj("SunSpot");
 			sun.transform.position = new Vector3(50, 40, 0);
 			sun.AddComponent<SunBurnSpot>();
 			StringWriter log = new StringWriter();
@@ -235,7 +226,7 @@ namespace SpaceGame.Tests {
 				sun.SetActive(true);
 				EngineHost.Frames(2);
 				Assert.Contains("Sunbeam hit player", log.ToString());
-				GameObject wall = Fresh.Obj("Wall");
+				GameObject wall = Scenes.Obj("Wall");
 				wall.transform.position = new Vector3(25, 40, 0);
 				wall.AddComponent<BoxCollider>().size = new Vector3(2, 10, 1);
 				wall.layer = LayerMask.NameToLayer("Main");
@@ -264,9 +255,9 @@ namespace SpaceGame.Tests {
 		static InGamePortal PortalAt(string name, float x) {
 			GameObject go = Trigger(name, x, 0, 4);
 			go.AddComponent<AudioSource>().clip = EngineHost.Clip("warp", 1f);
-			GameObject cool = Fresh.Obj("CoolEffect", go);
+			GameObject cool = Scenes.Obj("CoolEffect", go);
 			cool.AddComponent<ParticleSystem>().emissionRate = 10f;
-			Fresh.Obj("Big Star PS", cool).AddComponent<ParticleSystem>().emissionRate = 20f;
+			Scenes.Obj("Big Star PS", cool).AddComponent<ParticleSystem>().emissionRate = 20f;
 			return go.AddComponent<InGamePortal>();
 		}
 
@@ -308,17 +299,17 @@ namespace SpaceGame.Tests {
 		public void APlatformPullsDocksWithAJointPublishesBlinksAndReleasesOnUp() {
 			Ship ship = Play();
 			ship.gameObject.AddComponent<SphereCollider>();
-			GameObject root = Fresh.Obj("PlatformRoot");
+			GameObject root = Scenes.Obj("PlatformRoot");
 			root.transform.position = new Vector3(40, 0, 0);
-			GameObject platform = Fresh.Obj("Platform", root);
+			GameObject platform = Scenes.Obj("Platform", root);
 			platform.AddComponent<tk2dSprite>();
 			ColorBlink blink = platform.AddComponent<ColorBlink>();
-			GameObject dock = Fresh.Obj("Dock", platform);
+			GameObject dock = Scenes.Obj("Dock", platform);
 			dock.AddComponent<BoxCollider>().isTrigger = true;
 			dock.GetComponent<BoxCollider>().size = new Vector3(4, 2, 1);
 			CapturePlatform capture = dock.AddComponent<CapturePlatform>();
 			capture.publishOnCapture = "Docked";
-			GameObject puller = Fresh.Obj("Puller", dock);
+			GameObject puller = Scenes.Obj("Puller", dock);
 			puller.transform.localScale = new Vector3(20, 20, 1);
 			puller.AddComponent<SphereCollider>().isTrigger = true;
 			puller.AddComponent<MeshRenderer>();
@@ -354,9 +345,9 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void ALinkPullsItsParentBackPastItsDistance() {
 			Fresh.Start();
-			GameObject a = Body("A", 0, 0, 1), b = Body("B", 20, 0, 1);
-			Link linkA = Fresh.Obj("LinkA", a).AddComponent<Link>();
-			Link linkB = Fresh.Obj("LinkB", b).AddComponent<Link>();
+			GameObject a = Fresh.Body("A", 0, 0, 1), b = Fresh.Body("B", 20, 0, 1);
+			Link linkA = Scenes.Obj("LinkA", a).AddComponent<Link>();
+			Link linkB = Scenes.Obj("LinkB", b).AddComponent<Link>();
 			linkA.partner = linkB;
 			linkB.partner = linkA;
 			linkA.maxDistance = linkB.maxDistance = 30f;
