@@ -28,6 +28,8 @@ namespace SpaceGame.Example {
 					Console.WriteLine("? " + e.Message);
 				}
 			}
+			// The engine saves the preferences whenever the game closes, not only on Quit.
+			PlayerPrefs.Save();
 			Console.WriteLine("Game ended");
 		}
 

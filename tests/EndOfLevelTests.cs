@@ -103,6 +103,10 @@ namespace SpaceGame.Tests {
 			Assert.Null(Fresh.Find("returnSelect"));
 			Assert.Null(Fresh.Find("modeSelect"));
 			Assert.Equal("Restart", Fresh.Text("restartSelectText"));
+			Fresh.RealTime(0.3f);
+			Stick("Vertical", -1);
+			Fresh.Press("Fire1");
+			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
 		}
 
 		[Fact]
@@ -152,6 +156,51 @@ namespace SpaceGame.Tests {
 			Assert.True(timer.IsOn());
 			Assert.True(music.isPlaying);
 			Assert.Null(Fresh.Find("levelInteruptMenu"));
+		}
+
+		[Fact]
+		public void ThePauseMenuKeysReachTheMainMenu() {
+			Fresh.Play();
+			Fresh.Press("Escape");
+			Fresh.RealTime(0.3f);
+			Stick("Vertical", -1);
+			Stick("Vertical", -1);
+			Fresh.Press("Fire1");
+			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
+		}
+
+		/// <summary>Escape pauses the music and Escape again resumes it.</summary>
+		static void MusicPausesAndResumes() {
+			AudioSource music = Fresh.Find("BGMusic").GetComponent<AudioSource>();
+			Assert.True(music.isPlaying);
+			Fresh.Press("Escape");
+			Assert.False(music.isPlaying);
+			Fresh.Press("Escape");
+			Assert.True(music.isPlaying);
+		}
+
+		[Fact]
+		public void EscapePausesTheMusicInALevelAfterTheIntroAndAfterRestart() {
+			Fresh.Start();
+			Fresh.Title();
+			Fresh.Press("Space");
+			EngineHost.Frames(2);
+			Fresh.Press("Fire1");
+			EngineHost.Frames(2);
+			Fresh.Tap("Vertical", -1);
+			Fresh.Press("Fire1");
+			for (int i = 0; i < 3; i++) {
+				Fresh.RealTime(0.3f);
+				Fresh.Press("Fire1");
+			}
+			EngineHost.Frames(2);
+			Assert.Equal("up-and-down", Application.loadedLevelName);
+			MusicPausesAndResumes();
+			Fresh.Press("Escape");
+			Fresh.RealTime(0.3f);
+			Fresh.Press("Fire1");
+			EngineHost.Frames(2);
+			MusicPausesAndResumes();
 		}
 
 		[Fact]

@@ -281,6 +281,21 @@ namespace SpaceGame.Tests {
 		}
 
 		[Fact]
+		public void OptionsSetBeforeTheEndOfInputAreThereInTheNextRun() {
+			string prefs = Fresh.Start();
+			System.Console.SetIn(new StringReader("press Space\nwait 0.1\nsend baseMenu OptionsSelect\nsend optionsMenu MusicDown\n"));
+			Program.Main(new string[0]);
+			Assert.Contains("MusicVolume\t0.45", File.ReadAllText(prefs));
+			Fresh.NextRun();
+			Fresh.Title();
+			Fresh.Press("Space");
+			EngineHost.Frames(2);
+			Fresh.Find("baseMenu").SendMessage("OptionsSelect");
+			EngineHost.Frames(2);
+			Assert.Equal("Music  < 045% >", Fresh.Text("musicSelectText"));
+		}
+
+		[Fact]
 		public void VolumeLabelsArePaddedToThreeDigitsAndStopAtZero() {
 			NewPlayerAtBaseMenu();
 			PlayerPrefs.SetFloat("MusicVolume", 0.1f);

@@ -48,16 +48,22 @@ namespace SpaceGame.Tests {
 			Assert.Equal(-10f, cam.transform.position.x);
 		}
 
-		[Fact]
-		public void AZoomSphereAddsItsAmountWhileEnteredAndReleasesOnExitOrWhenTheObjectIsGone() {
-			Fresh.Play();
-			Camera cam = Fresh.Get<Camera>("Game Camera");
+		/// <summary>A zoom sphere of amount 10 at (50, 0), built inactive; the camera eases to its size within a frame.</summary>
+		static GameObject ZoomSphereAt50() {
 			Fresh.Get<CameraFollow>("Game Camera").zoomRate = 50f;
 			GameObject sphere = Scenes.Obj("ZoomSphere");
 			sphere.transform.position = new Vector3(50, 0, 0);
 			sphere.AddComponent<SphereCollider>().radius = 5f;
 			sphere.GetComponent<SphereCollider>().isTrigger = true;
 			sphere.AddComponent<ZoomSphere>().zoomAmount = 10f;
+			return sphere;
+		}
+
+		[Fact]
+		public void AZoomSphereAddsItsAmountWhileEnteredAndReleasesOnExitOrWhenTheObjectIsGone() {
+			Fresh.Play();
+			Camera cam = Fresh.Get<Camera>("Game Camera");
+			GameObject sphere = ZoomSphereAt50();
 			GameObject rock = Fresh.Body("Rock", 50, 20);
 			sphere.SetActive(true);
 			rock.SetActive(true);
@@ -76,6 +82,19 @@ namespace SpaceGame.Tests {
 			EngineHost.Frames(2);
 			Assert.Equal(20f, cam.orthographicSize, 3);
 			Assert.Empty(sphere.GetComponent<ZoomSphere>().triggeringObjects);
+		}
+
+		[Fact]
+		public void TheShipsTwoCollidersLeavingAZoomSphereReleaseItsWholeAmount() {
+			Ship ship = Fresh.Play();
+			Camera cam = Fresh.Get<Camera>("Game Camera");
+			ZoomSphereAt50().SetActive(true);
+			Fresh.Place(ship, 50, 0);
+			EngineHost.Frames(2);
+			Assert.Equal(30f, cam.orthographicSize, 3);
+			Fresh.Place(ship, 0, 0);
+			EngineHost.Frames(2);
+			Assert.Equal(20f, cam.orthographicSize, 3);
 		}
 
 		[Fact]

@@ -44,8 +44,11 @@ namespace SpaceGame.Cam {
 			if(zoomDynamically) {
 				size = Mathf.Clamp(zoomDistanceRatio * FarthestDistance(playerPosition), zoomMin, zoomMax);
 			}
-			foreach(float amount in zoomSphereAmounts) {
-				size += amount;
+			for(int i = 0; i < zoomSphereAmounts.Count; i++) {
+				// A sphere counts once, however many of the player's colliders have entered it.
+				if(zoomSphereAmounts.IndexOf(zoomSphereAmounts[i]) == i) {
+					size += zoomSphereAmounts[i];
+				}
 			}
 			cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, size, Time.deltaTime * zoomRate);
 		}
@@ -105,10 +108,13 @@ namespace SpaceGame.Cam {
 		}
 		
 		/// <summary>
-		/// Removes one entry of that amount; nothing when there is none.
+		/// Removes every entry of that amount, so a sphere entered by several colliders is released
+		/// wholly; nothing when there is none.
 		/// </summary>
 		public void RemoveZoomSphereTarget(float amount) {
-			zoomSphereAmounts.Remove(amount);
+			zoomSphereAmounts.RemoveAll(delegate(float x) {
+				return x == amount;
+			});
 			if(zoomSphereAmounts.Count == 0) {
 				useIcon = false;
 			}

@@ -56,7 +56,7 @@ namespace SpaceGame.Menus
 		/// These record which handler is on each button, so OnDisable can unsubscribe the one that
 		/// is really attached.
 		/// </summary>
-		SelectOptions firstOption = SelectOptions.restart;
+		SelectOptions firstOption = SelectOptions.returnToGame;
 		SelectOptions secondOption = SelectOptions.restart;
 		bool firstOptionDisabled;
 		LevelModes startingMode;

@@ -40,6 +40,10 @@ namespace SpaceGame.SceneSetup {
 		}
 		
 		public static bool Load(AudioClip clipToLoad) {
+			// A scene load resets the event bus, so the Pause listener is registered again here,
+			// taken off first so it is never there twice.
+			GameEventManager.UnSubscribe(Instance.listenerDelegate);
+			GameEventManager.Subscribe(Instance.listenerDelegate);
 			//no change or null
 			if(Instance.source.clip != null && clipToLoad.name == Instance.source.clip.name) {
 				return false;	//no need to change and reset anything
