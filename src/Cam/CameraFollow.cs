@@ -44,11 +44,8 @@ namespace SpaceGame.Cam {
 			if(zoomDynamically) {
 				size = Mathf.Clamp(zoomDistanceRatio * FarthestDistance(playerPosition), zoomMin, zoomMax);
 			}
-			for(int i = 0; i < zoomSphereAmounts.Count; i++) {
-				// A sphere counts once, however many of the player's colliders have entered it.
-				if(zoomSphereAmounts.IndexOf(zoomSphereAmounts[i]) == i) {
-					size += zoomSphereAmounts[i];
-				}
+			foreach(float amount in zoomSphereAmounts) {
+				size += amount;
 			}
 			cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, size, Time.deltaTime * zoomRate);
 		}
@@ -102,19 +99,22 @@ namespace SpaceGame.Cam {
 			paused = false;
 		}
 		
+		/// <summary>
+		/// A sphere's amount is kept once, however many of the player's colliders enter it, so one
+		/// removal releases it wholly.
+		/// </summary>
 		public void AddZoomSphereTarget(float amount, bool showIcon) {
-			zoomSphereAmounts.Add(amount);
+			if(!zoomSphereAmounts.Contains(amount)) {
+				zoomSphereAmounts.Add(amount);
+			}
 			useIcon = showIcon;
 		}
 		
 		/// <summary>
-		/// Removes every entry of that amount, so a sphere entered by several colliders is released
-		/// wholly; nothing when there is none.
+		/// Removes that amount; nothing when there is none.
 		/// </summary>
 		public void RemoveZoomSphereTarget(float amount) {
-			zoomSphereAmounts.RemoveAll(delegate(float x) {
-				return x == amount;
-			});
+			zoomSphereAmounts.Remove(amount);
 			if(zoomSphereAmounts.Count == 0) {
 				useIcon = false;
 			}
