@@ -182,9 +182,7 @@ namespace SpaceGame.Tests {
 		[Fact]
 		public void EscapePausesTheMusicInALevelAfterTheIntroAndAfterRestart() {
 			Fresh.Start();
-			Fresh.Title();
-			Fresh.Press("Space");
-			EngineHost.Frames(2);
+			Fresh.BaseMenu();
 			Fresh.Press("Fire1");
 			EngineHost.Frames(2);
 			Fresh.Tap("Vertical", -1);

@@ -52,6 +52,13 @@ namespace SpaceGame.Tests {
 			EngineHost.Frame();
 		}
 
+		/// <summary>The title scene and any key pressed: the game data loaded and the base menu open.</summary>
+		public static void BaseMenu() {
+			Title();
+			Press("Space");
+			EngineHost.Frames(2);
+		}
+
 		/// <summary>Game data loaded as the title screen loads it, and the selected level's scene built.</summary>
 		public static void Level(LevelModes mode, string levelName = "Up and Down") {
 			GameData.Load();

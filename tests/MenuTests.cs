@@ -22,18 +22,14 @@ namespace SpaceGame.Tests {
 			if (more != null) more(account);
 			GameData.Save();
 			Fresh.NextRun();
-			Fresh.Title();
-			Fresh.Press("Space");
-			EngineHost.Frames(2);
+			Fresh.BaseMenu();
 		}
 
 		static Vector2 XY(Transform t) { return new Vector2(t.localPosition.x, t.localPosition.y); }
 
 		static void NewPlayerAtBaseMenu() {
 			Fresh.Start();
-			Fresh.Title();
-			Fresh.Press("Space");
-			EngineHost.Frames(2);
+			Fresh.BaseMenu();
 		}
 
 		static void OpenLevelGrid() {
@@ -287,9 +283,7 @@ namespace SpaceGame.Tests {
 			Program.Main(new string[0]);
 			Assert.Contains("MusicVolume\t0.45", File.ReadAllText(prefs));
 			Fresh.NextRun();
-			Fresh.Title();
-			Fresh.Press("Space");
-			EngineHost.Frames(2);
+			Fresh.BaseMenu();
 			Fresh.Find("baseMenu").SendMessage("OptionsSelect");
 			EngineHost.Frames(2);
 			Assert.Equal("Music  < 045% >", Fresh.Text("musicSelectText"));
