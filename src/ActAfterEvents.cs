@@ -30,6 +30,11 @@ namespace SingleUse.DriversEd {
 			cf = (CameraFollow) GameObject.FindGameObjectWithTag("GameCamera").GetComponent("CameraFollow");
 		}
 		
+		void OnDestroy()
+		{
+			GameEventManager.UnSubscribe(listenerDelegate);
+		}
+		
 		/// <summary>
 		/// Listens for the needed game events and performs the target operations once all have fired
 		/// </summary>

@@ -132,6 +132,7 @@ namespace SingleUse.DriversEd {
 							// Set the clock back
 							timeLeft = timeToCollide;
 							counterText.text = timeLeft.ToString();
+							counterText.gameObject.SetActive(true);
 							meshRenderer.material.color = Color.red;
 						}
 					} else {

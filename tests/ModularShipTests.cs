@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using SpaceGame.Example;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
@@ -173,6 +174,19 @@ namespace SpaceGame.Tests {
 		}
 
 		[Fact]
+		public void AShipWithNoSmolderNoExplosionAndANullPartTakesDamageAndIsPutAway() {
+			Build();
+			ship.TakeDamage(50f);
+			Assert.Equal(80f, ship.health.health);
+			ship.effects.onDestroyExplosion = null;
+			ship.hulls.Add(null);
+			Assert.True(Task.Run(() => ship.Destroy()).Wait(5000));
+			Assert.Empty(ship.hulls);
+			EngineHost.Seconds(0.6f);
+			Assert.False(ship.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void TanksReportWhatTheyCannotSpendOrHold() {
 			Build();
 			Assert.Equal(0f, second.SpendFuel(4f));
@@ -208,9 +222,15 @@ namespace SpaceGame.Tests {
 			GameObject script = Scenes.Obj("Script", ship.gameObject);
 			script.SetActive(false);
 			ScriptedMovement movement = script.AddComponent<ScriptedMovement>();
-			movement.actions = new List<ScriptedAction> { new ScriptedAction { actionType = ScriptedActionType.left, startTime = 100f, duration = 5f } };
+			movement.actions = new List<ScriptedAction> {
+				new ScriptedAction { actionType = ScriptedActionType.left, startTime = 1f, duration = 5f },
+				new ScriptedAction { actionType = ScriptedActionType.thrust, startTime = 100f, duration = 5f },
+			};
 			script.SetActive(true);
-			Fresh.RealTime(0.2f);
+			// A frame gap of over a second counts whole: the left action is due, the thrust is not.
+			EngineHost.Frame();
+			System.Threading.Thread.Sleep(1100);
+			EngineHost.Frames(2);
 			Assert.True(left.transform.Find("Flame").Find("InnerCore").GetComponent<ParticleSystem>().isPlaying);
 			Assert.False(main.transform.Find("Flame").Find("InnerCore").GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(ship.GetTotalFuel() < 11f);

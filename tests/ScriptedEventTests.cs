@@ -119,6 +119,18 @@ namespace SpaceGame.Tests {
 			GameEventManager.Publish("KeyA", string.Empty);
 			GameEventManager.Publish("KeyB", string.Empty);
 			Assert.False(door.activeSelf);
+
+			// One that is destroyed no longer listens.
+			GameObject gone = Scenes.Obj("GoneAfterEvents");
+			ActAfterEvents goneAfter = gone.AddComponent<ActAfterEvents>();
+			goneAfter.eventsNeedingFired = new List<string> { "KeyC" };
+			goneAfter.targetOperations = after.targetOperations;
+			gone.SetActive(true);
+			EngineHost.Frames(2);
+			Object.Destroy(gone);
+			EngineHost.Frame();
+			GameEventManager.Publish("KeyC", string.Empty);
+			Assert.False(door.activeSelf);
 		}
 
 		[Fact]
@@ -132,6 +144,7 @@ namespace SpaceGame.Tests {
 			tk2dTextMesh counter = Scenes.Obj("Counter", pad).AddComponent<tk2dTextMesh>();
 			CountWhileTriggered count = pad.AddComponent<CountWhileTriggered>();
 			count.counterText = counter;
+			count.timesToRegister = 2;
 			pad.SetActive(true);
 			EngineHost.Frames(2);
 			Ship ship = Fresh.Get<Ship>("Player");
@@ -146,6 +159,15 @@ namespace SpaceGame.Tests {
 			EngineHost.Seconds(3.1f);
 			Assert.Contains("HoldPad=", Fresh.Events);
 			Assert.False(counter.gameObject.activeSelf);
+			Assert.Equal(1, count.timesToRegister);
+			// The second registration shows its count again.
+			ship.transform.position = new Vector3(80, 0, 0);
+			EngineHost.Frames(2);
+			ship.transform.position = new Vector3(40, 0, 0);
+			EngineHost.Seconds(1.5f);
+			Assert.True(counter.gameObject.activeSelf);
+			Assert.Equal("1", counter.text);
+			EngineHost.Seconds(2f);
 			Assert.Equal(0, count.timesToRegister);
 		}
 

@@ -122,11 +122,14 @@ namespace SpaceGame.Tests {
 			Assert.False(boom.explosion.activeSelf);
 			EngineHost.Seconds(0.6f);
 			Assert.True(boom.explosion.activeSelf);
-			EngineHost.Frames(4);
+			// The sphere grows over the explosion time of 1 s and only then is the mine gone.
+			EngineHost.Seconds(0.7f);
 			Assert.True(ship.health < 100f);
 			Assert.True(ship.rigidbody.velocity.y < 0f);
-			EngineHost.Frames(4);
+			Assert.True(mine != null);
+			EngineHost.Seconds(0.3f);
 			Assert.True(mine == null);
+
 		}
 
 		[Fact]
@@ -157,6 +160,15 @@ namespace SpaceGame.Tests {
 			Assert.Equal(0.5f, go.GetComponent<SphereCollider>().radius);
 			Assert.False(go.transform.Find("boom").gameObject.activeSelf);
 			Assert.True(go.GetComponent<MeshRenderer>().enabled);
+
+			// Reused, it explodes from its starting radius again.
+			float health = ship.health;
+			Fresh.Place(ship, 2, 0);
+			Fresh.Place(go.GetComponent<Rigidbody>(), 2, 0.5f);
+			EngineHost.Frames(3);
+			Assert.True(go.GetComponent<SphereCollider>().enabled);
+			Assert.True(go.GetComponent<SphereCollider>().radius < 1f);
+			Assert.True(ship.health < health);
 		}
 
 		static GameObject Shot() {
@@ -316,10 +328,20 @@ namespace SpaceGame.Tests {
 			CapturePlatformSphere sphere = puller.AddComponent<CapturePlatformSphere>();
 			sphere.pullMax = 500f;
 			root.SetActive(true);
+			GameObject drone = Fresh.Body("Drone", 40, -7);
+			drone.tag = "Player";
+			drone.SetActive(true);
 
 			Fresh.Place(ship, 40, 7);
 			EngineHost.Frames(3);
 			Assert.True(ship.rigidbody.velocity.y < 0f);
+			// Another ship leaving lets only that one go.
+			Fresh.Place(ship, 47, 0);
+			Fresh.Place(drone.rigidbody, 40, -30);
+			EngineHost.Frame();
+			float vx = ship.rigidbody.velocity.x;
+			EngineHost.Frame();
+			Assert.True(ship.rigidbody.velocity.x < vx);
 			Fresh.Place(ship, 40, 2.5f);
 			EngineHost.Frame();
 			Assert.Contains("Docked=Dock", Fresh.Events);

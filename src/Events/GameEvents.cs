@@ -39,9 +39,9 @@ namespace SpaceGame.Events {
 			bool actionSuccess = false;
 			switch(op.operation) {
 				case GenericEventOperation.eventOperation.toggle:
-					// Flips using activeInHierarchy, so an active object under an inactive parent
+					// Flips the object's own state, so an active object under an inactive parent
 					// gets deactivated.
-					targetObject.SetActive(!targetObject.activeInHierarchy);
+					targetObject.SetActive(!targetObject.activeSelf);
 					actionSuccess = true;
 					break;
 				case GenericEventOperation.eventOperation.detachFixedJoint:
@@ -87,6 +87,10 @@ namespace SpaceGame.Events {
 			listenerDelegate = new GameEventManager.GameEventHandler(GenericListener);
 			GameEventManager.Subscribe(listenerDelegate);
 			cf = (CameraFollow)GameObject.FindGameObjectWithTag("GameCamera").GetComponent("CameraFollow");
+		}
+		
+		void OnDestroy() {
+			GameEventManager.UnSubscribe(listenerDelegate);
 		}
 		
 		protected void GenericListener(string eventName, string value) {

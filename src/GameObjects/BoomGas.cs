@@ -65,10 +65,8 @@ namespace SpaceGame.GameObjects
         {
             if (exploded) {
                 if (currentRadius < explosionMaxRadius) {
-                    // Each step is a fraction of the remaining gap, rounded up to whole units.
-                    // Because of the ceiling, the radius always reaches the maximum in a finite
-                    // number of steps instead of creeping toward it.
-                    currentRadius += Mathf.Ceil((explosionMaxRadius - currentRadius) * Time.deltaTime / explosionTime);
+                    // An even step, so the radius goes from zero to the maximum in explosionTime.
+                    currentRadius = Mathf.Min(explosionMaxRadius, currentRadius + explosionMaxRadius * Time.deltaTime / explosionTime);
                 }
                 else {
                     // This removes the parent, which holds the sprite, and so this object with it.

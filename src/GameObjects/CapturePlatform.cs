@@ -78,8 +78,8 @@ namespace SpaceGame.GameObjects
                 Destroy(fj);
             }
             yield return new WaitForSeconds(SPHEREPULLERDELAY);
-            // Turn on the sphere puller
-            if (spherePuller != null) {
+            // Turn on the sphere puller, unless a ship was captured again meanwhile
+            if (spherePuller != null && !captured) {
                 spherePuller.SwitchOn();
             }
         }

@@ -13,6 +13,7 @@ namespace SpaceGame.GameObjects
 
         GameObject parentGO;
         List<GameObject> triggeringObjects = new List<GameObject>();
+        List<Collider> triggeringColliders = new List<Collider>();
         float maxDistance = 100.0f;
     
         void Start() {
@@ -49,6 +50,7 @@ namespace SpaceGame.GameObjects
 
         void OnTriggerEnter(Collider other) {
             if (other.tag == "Player") {
+                triggeringColliders.Add(other);
                 GameObject playerShip = other.gameObject;
                 if (other.transform.parent != null) {
                     playerShip = other.transform.parent.gameObject;
@@ -71,9 +73,13 @@ namespace SpaceGame.GameObjects
                 return;
             }
 
-            // Any player collider leaving clears every tracked object, not only the ship that
-            // left.
-            triggeringObjects.Clear();
+            // A ship is let go once none of its player colliders is left inside.
+            triggeringColliders.Remove(other);
+            triggeringObjects.RemoveAll(delegate(GameObject x) {
+                return !triggeringColliders.Exists(delegate(Collider c) {
+                    return (c.transform.parent != null ? c.transform.parent.gameObject : c.gameObject) == x;
+                });
+            });
             renderer.material.SetColor("_Color", new Color(0.0f, 1.0f, 0.25f, 0.0f));
         }
 

@@ -129,9 +129,8 @@ namespace SpaceGame.GameObjects
             // to evaluate that here
             damageAmount -= health.damageSoak;
 
-            // Damage greater than the remaining health destroys the part. Damage exactly equal to
-            // it leaves health at 0 without destroying.
-            if (damageAmount > health.health) {
+            // Damage that uses up the remaining health destroys the part.
+            if (damageAmount >= health.health) {
                 Destroy();
             }
             else if (damageAmount > 0) {
@@ -149,9 +148,8 @@ namespace SpaceGame.GameObjects
                     effects.onDestroyExplosion.SetActive(true);
                 }
 
-                if (effects.doCameraShake) {
-                    // When doCameraShake is set, effects.cameraShake must have been found in
-                    // SetUp.
+                // SetUp leaves cameraShake null when the camera has no Shake.
+                if (effects.doCameraShake && effects.cameraShake != null) {
                     effects.cameraShake.ShakeMe(1);
                 }
 
@@ -184,7 +182,7 @@ namespace SpaceGame.GameObjects
             // This is the fraction of health left, not lost. A fresh part shakes harder than a
             // nearly dead one.
             float percentDamage = health.health / health.healthMax;
-            if (effects.doCameraShake) {
+            if (effects.doCameraShake && effects.cameraShake != null) {
                 effects.cameraShake.ShakeMe(percentDamage);
             }
 

@@ -50,9 +50,9 @@ namespace SpaceGame.GameObjects
         void FixedUpdate() {
             if (explode && exploded) {
                 if (currentRadius < explosionMaxRadius) {
-                    // Same growth as the gas mine: a ceiling step toward the maximum, so the
-                    // maximum is always reached.
-                    currentRadius += Mathf.Ceil((explosionMaxRadius - currentRadius) * Time.deltaTime / explosionTime);
+                    // Same growth as the gas mine: an even step that reaches the maximum after
+                    // explosionTime.
+                    currentRadius = Mathf.Min(explosionMaxRadius, currentRadius + (explosionMaxRadius - startingRadius) * Time.deltaTime / explosionTime);
                 }
                 else {
                     // At full size the collider is switched off. Without destroyObject the missile
@@ -132,7 +132,7 @@ namespace SpaceGame.GameObjects
                 explosion.SetActive(false);
                 explosionCollider.isTrigger = false;
                 explosionCollider.enabled = true;
-                explosionCollider.radius = startingRadius;
+                explosionCollider.radius = currentRadius = startingRadius;
             }
 
             gameObject.renderer.enabled = true;

@@ -39,15 +39,15 @@ namespace SpaceGame.GameObjects
 
         void Update()
         {
-            // Only the milliseconds component of the elapsed span is read, so a gap of 1.25 s
-            // yields 0.25 s; frame time comes from the wall clock, not Unity's Time.
-            float deltaTime = ((float)DateTime.Now.Subtract(lastSystemTime).Milliseconds) / 1000;
+            // The whole elapsed span counts, so a gap of 1.25 s yields 1.25 s; frame time comes
+            // from the wall clock, not Unity's Time.
+            float deltaTime = ((float)DateTime.Now.Subtract(lastSystemTime).TotalMilliseconds) / 1000;
             totalTime += deltaTime;
             foreach (ScriptedAction action in actions)
             {
-                // An action counts only while totalTime is still below its startTime and it has
-                // duration left; duration is consumed in place, so the list is changed as it runs.
-                if (action.startTime > totalTime && action.duration > 0)
+                // An action runs once totalTime reaches its startTime while it has duration left;
+                // duration is consumed in place, so the list is changed as it runs.
+                if (action.startTime <= totalTime && action.duration > 0)
                 {
                     action.duration -= deltaTime;
                     switch (action.actionType)
@@ -65,8 +65,7 @@ namespace SpaceGame.GameObjects
                 }
             }
 
-            // The clock advances by the counted delta rather than being reset to now, so whole
-            // seconds dropped at line 44 stay in the next frame's span.
+            // The clock advances by the counted delta rather than being reset to now.
             lastSystemTime = lastSystemTime.AddMilliseconds((double)deltaTime * 1000);
         }
     }

@@ -210,7 +210,7 @@ namespace SpaceGame.GameObjects
 			    Time.timeScale--;
 		   }
 
-		    if (Input.GetButton("Fire3"))
+		    if (Input.GetButtonDown("Fire3"))
 		    {
 			    Application.LoadLevel(Application.loadedLevel);
 		    }

@@ -223,9 +223,8 @@ namespace SpaceGame.GameObjects
 
         public float GetFuelPercentage()
         {
-            // No guard for zero total capacity, e.g. after every tank is removed; the result is
-            // then NaN or infinity.
-            return (totalFuel / totalFuelMax);
+            // With no capacity left, e.g. after every tank is removed, the gauge reads empty.
+            return totalFuelMax > 0 ? (totalFuel / totalFuelMax) : 0f;
         }
 
         public void RemoveFuelTank(FuelTank tankToRemove)
@@ -309,34 +308,39 @@ namespace SpaceGame.GameObjects
 
         protected override void PostDestroy()
         {
-            // These loops rely on each part's Destroy removing it from its list; a null entry is
-            // never removed and the loop never ends.
+            // Each part's Destroy removes it from its list; an entry that is null, already
+            // destroyed or not removed is taken off here, so every loop ends.
             while (hulls.Count > 0)
             {
-                if (hulls[0] != null)
+                Hull hull = hulls[0];
+                if (hull != null)
                 {
-                    Debug.Log("Destroying hull " + hulls[0].name);
-                    hulls[0].Destroy();
+                    Debug.Log("Destroying hull " + hull.name);
+                    hull.Destroy();
                 }
+                hulls.Remove(hull);
             }
 
             while (engines.Count > 0)
             {
-
-                if (engines[0] != null)
+                EngineMapping mapping = engines[0];
+                if (mapping != null && mapping.engine != null)
                 {
-                    Debug.Log("Destroying engine " + engines[0].engine.name);
-                    engines[0].engine.Destroy();
+                    Debug.Log("Destroying engine " + mapping.engine.name);
+                    mapping.engine.Destroy();
                 }
+                engines.Remove(mapping);
             }
 
             while (fuelTanks.Count > 0)
             {
-                if (fuelTanks[0] != null)
+                FuelTank fuelTank = fuelTanks[0];
+                if (fuelTank != null)
                 {
-                    Debug.Log("Destroying fuel tank " + fuelTanks[0].name);
-                    fuelTanks[0].Destroy();
+                    Debug.Log("Destroying fuel tank " + fuelTank.name);
+                    fuelTank.Destroy();
                 }
+                fuelTanks.Remove(fuelTank);
             }
 
             StartCoroutine(Explode());
@@ -371,14 +375,18 @@ namespace SpaceGame.GameObjects
         {
             float healthP = health.health / health.healthMax;
 
-            effects.cameraShake.ShakeMe(((damageAmount * (effects.explosionShake / 2)) / health.healthMax));
+            if (effects.cameraShake != null)
+            {
+                effects.cameraShake.ShakeMe(((damageAmount * (effects.explosionShake / 2)) / health.healthMax));
+            }
 
             if (shipEffects.cameraSmoke != null)
             {
                 shipEffects.cameraSmoke.Smoke(healthP);
             }
 
-            if (!effects.smolder.isPlaying)
+            // A ship without a smolder system has no smoke to show.
+            if (effects.smolder != null && !effects.smolder.isPlaying)
             {
                 effects.smolder.gameObject.SetActive(true);
                 effects.smolder.Play();
@@ -388,7 +396,10 @@ namespace SpaceGame.GameObjects
                 }
             }
 
-            effects.smolder.emissionRate = shipEffects.smokeMax - (shipEffects.smokeMax * healthP) + shipEffects.smokeMin;
+            if (effects.smolder != null)
+            {
+                effects.smolder.emissionRate = shipEffects.smokeMax - (shipEffects.smokeMax * healthP) + shipEffects.smokeMin;
+            }
 
             if (shipEffects.fireSound != null)
             {
@@ -404,7 +415,7 @@ namespace SpaceGame.GameObjects
 
         IEnumerator Explode()
         {
-            PlayRandomizedSound prs = effects.onDestroyExplosion.GetComponent<PlayRandomizedSound>();
+            PlayRandomizedSound prs = (effects.onDestroyExplosion != null) ? effects.onDestroyExplosion.GetComponent<PlayRandomizedSound>() : null;
             if (prs != null)
             {
                 prs.PlayRandom();

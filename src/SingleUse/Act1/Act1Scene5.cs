@@ -39,9 +39,14 @@ namespace SpaceGame.SingleUse.Act1 {
 				if (++targetsLandedOn == 2) {
 					Debug.Log("Ready for end of game");
 					finish.SetActive(true);
-					gameCamFollow.AddTarget(finish);
+					if (gameCamFollow != null) {
+						gameCamFollow.AddTarget(finish);
+					}
 					CameraFollow cameraFollow = (CameraFollow)GameObject.FindGameObjectWithTag("GameCamera").GetComponent("CameraFollow");
-					cameraFollow.AddTarget(finish);
+					// The named camera is usually the tagged one; the finish is added to it once.
+					if (cameraFollow != gameCamFollow) {
+						cameraFollow.AddTarget(finish);
+					}
 				}
 			}
 		}
