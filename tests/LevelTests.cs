@@ -133,6 +133,8 @@ namespace SpaceGame.Tests {
 			Assert.Equal(60f - time, sheet["Time Bonus"], 2);
 			AccountScore score = FirstLevelScore();
 			Assert.Equal(scores.totalScore, score.maxScore);
+			// Attempts start at -1; the run counts once.
+			Assert.Equal(0f, score.attempts);
 			Assert.Equal(LevelStates.available, score.timeState);
 			Assert.False(GameData.GetAccount().newAccount);
 			Assert.Equal(LevelStates.available, GameData.GetAccount().IsLevelAvailable(GameData.GetActByOrder(1).GetLevelByOrder(20), DifficultySetting.medium));

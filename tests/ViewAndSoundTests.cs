@@ -241,6 +241,8 @@ namespace SpaceGame.Tests {
 			EngineHost.Seconds(1.1f);
 			sources = Fresh.Find("TwoDSoundPlayer").GetComponents<AudioSource>();
 			Assert.True(System.Array.Find(sources, s => s.clip == clips[5]).isPlaying);
+			// The pool keeps its five sources.
+			Assert.Equal(5, sources.Length);
 		}
 
 		[Fact]

@@ -67,13 +67,14 @@ namespace SpaceGame.GameSetup {
 		}
 		
 		/// <summary>
-		/// FindAll never returns null items, so the else branch never runs. A level with no
-		/// existing scores gets nothing added.
+		/// A level with existing scores has them restarted. A level with none goes through the
+		/// loop once as null, so the else branch adds its scores.
 		/// </summary>
 		public void AddLevels(List<Level> levelsToAdd) {
 			Debug.Log("Adding " + levelsToAdd.Count + " levels to account #" + id);
 			foreach (Level levelToAdd in levelsToAdd) {
 				List<AccountScore> s = scores.FindAll(x => x.act.name == levelToAdd.act.name && x.level.name == levelToAdd.name);
+				if (s.Count == 0) { s.Add(null); }
 				foreach (AccountScore a in s) {
 					if (a!=null) {
 						Debug.Log("Restarting instead of Adding level " + levelToAdd.name + " to account #" + id);
@@ -98,6 +99,8 @@ namespace SpaceGame.GameSetup {
 			info.AddValue(id+".account.name", name);
 			info.AddValue(id+".account.lastActOrder", lastActOrder);
 			info.AddValue(id+".account.lastLevelOrder", lastLevelOrder);
+			info.AddValue(id+".account.money", money);
+			info.AddValue(id+".account.interestRate", interestRate);
 			int i = 0;
 			foreach (string key in stats.Keys) {
 				info.AddValue(id+".account.stats.key."+i.ToString(), key);
@@ -135,6 +138,14 @@ namespace SpaceGame.GameSetup {
 			catch (SerializationException) {}
 			try {
 				account.lastLevelOrder = (int)info.GetValue(accountID+".account.lastLevelOrder", typeof(int));
+			}
+			catch (SerializationException) {}
+			try {
+				account.money = (float)info.GetValue(accountID+".account.money", typeof(float));
+			}
+			catch (SerializationException) {}
+			try {
+				account.interestRate = (float)info.GetValue(accountID+".account.interestRate", typeof(float));
 			}
 			catch (SerializationException) {}
 			// Reads stat pairs 0, 1, 2... until a lookup throws. A gap in the numbering drops

@@ -71,8 +71,9 @@ namespace SpaceGame.GameSetup {
 		}
 		
 		/// <summary>
-		/// Returns null only when the act-name key is missing. The score is built from the names
-		/// stored in the data, not from the orders used to find it.
+		/// Returns null when the act-name key is missing or the saved act or level no longer
+		/// resolves. The score is built from the names stored in the data, not from the orders
+		/// used to find it.
 		/// </summary>
 		public static AccountScore LoadSerializationInfo(SerializationInfo info, int accountID, int actOrder, int levelOrder, string difficulty) {
 			bool foundData = false;
@@ -87,17 +88,15 @@ namespace SpaceGame.GameSetup {
 			catch (SerializationException) {}
 			try {
 				string level = (string)info.GetValue(accountID+"."+actOrder+"."+levelOrder+"."+difficulty+".score.level", typeof(string));
-				// If the act name no longer resolves, lAct is null and this throws
-				// NullReferenceException, which is not caught here.
-				lLevel = lAct.GetLevel(level);
+				// If the act name no longer resolves, there is no level either.
+				lLevel = (lAct != null) ? lAct.GetLevel(level) : null;
 			}
 			catch (SerializationException) {}
 			try {
 				ds = (DifficultySetting)Enum.Parse(typeof(DifficultySetting),(string)info.GetValue(accountID+"."+actOrder+"."+levelOrder+"."+difficulty+".score.difficulty", typeof(string)));
 			}
 			catch (SerializationException) {}
-			if (foundData) {
-				// lLevel.state also throws when the saved level name is not in the act.
+			if (foundData && lLevel != null) {
 				AccountScore sc = new AccountScore(lAct,lLevel,ds,lLevel.state);
 				try {
 					// Saved states override the level's default. A missing key keeps the

@@ -30,9 +30,8 @@ namespace SpaceGame.GameSetup
 		}
 		
 		private void OnCollisionEnter(Collision collision) {
-			// timeTilNextHit is never changed here, so it stays 0 and collisions are never
-			// throttled.
-			if (isActive && timeTilNextHit==0 && onCollision) {
+			// After a counted collision the next one counts only once delayNextHitTime has passed.
+			if (isActive && Time.time >= timeTilNextHit && onCollision) {
 				bool isPlayer = false;
 				foreach (ContactPoint point in collision.contacts) {
 					if (point.thisCollider.tag == "LandingGear" || point.otherCollider.tag == "LandingGear" || point.thisCollider.tag == "PlayerCollider" || point.otherCollider.tag == "PlayerCollider") {
@@ -43,6 +42,7 @@ namespace SpaceGame.GameSetup
 					return;	
 				}
 				RegisterStat();
+				timeTilNextHit = Time.time + delayNextHitTime;
 			}
 		}
 		

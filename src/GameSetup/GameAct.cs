@@ -49,8 +49,7 @@ namespace SpaceGame.GameSetup {
 		}
 		
 		/// <summary>
-		/// Cached until forced. -1 means not yet computed. With no levels the division yields NaN,
-		/// and the result is cached.
+		/// Cached until forced. -1 means not yet computed. An act with no levels is 0 complete.
 		/// </summary>
 		public float GetCompletePercentage(bool forceCalculation, Account currentAccount) {
 			if (!forceCalculation && completePercentage != -1) {
@@ -61,7 +60,9 @@ namespace SpaceGame.GameSetup {
 				this.completePercentage += level.GetCompletePercentage(forceCalculation, currentAccount);
 			}
 			Debug.Log(this.name + " " + this.completePercentage + " / " + this.levels.Count + " = " + (this.completePercentage / this.levels.Count));
-			this.completePercentage /= this.levels.Count;
+			if (this.levels.Count > 0) {
+				this.completePercentage /= this.levels.Count;
+			}
 			return this.completePercentage;
 		}
 		

@@ -436,7 +436,8 @@ namespace SpaceGame.GameSetup {
 
 		// Loads the Principles mode of the currently selected level.
 		public static void ChangeMode(LevelModes levelMode) {
-			if (GameData.GetAccount () != null && GameData.GetAccount ().GetAccountScore (GameData.GetLevel ().Value, GameData.GetDifficulty ()).AllModesUnlucked ()) {
+			AccountScore modeScore = (GameData.GetAccount () != null) ? GameData.GetAccount ().GetAccountScore (GameData.GetLevel ().Value, GameData.GetDifficulty ()) : null;
+			if (modeScore != null && modeScore.AllModesUnlucked ()) {
 				Debug.Log ("Changing game mode to " + Level.LevelModesToString (levelMode));
 				GameData.SetMode (GameData.GetSelectedAct ().Value.name, GameData.GetLevel ().Value.name, levelMode);
 				GameData.GetLevel ().Value.Load ();
@@ -451,12 +452,14 @@ namespace SpaceGame.GameSetup {
 			bool unlocked = false;
 			List<DifficultySetting> ds = new List<DifficultySetting>();
 			switch (Instance.selectedDifficulty) {
+				case DifficultySetting.superhard:
 				case DifficultySetting.hard:
 					ds.Add(DifficultySetting.hard);
 				goto case DifficultySetting.medium;
 				case DifficultySetting.medium:
 					ds.Add(DifficultySetting.medium);
 				goto case DifficultySetting.easy;
+				case DifficultySetting.supereasy:
 				case DifficultySetting.easy:
 					ds.Add(DifficultySetting.easy);
 				break;
@@ -486,12 +489,14 @@ namespace SpaceGame.GameSetup {
 		public static void UnlockLevel(Account account, Level level, DifficultySetting ds) {
 			List<DifficultySetting> dsList = new List<DifficultySetting>();
 			switch (ds) {
+			case DifficultySetting.superhard:
 			case DifficultySetting.hard:
 				dsList.Add(DifficultySetting.hard);
 				goto case DifficultySetting.medium;
 			case DifficultySetting.medium:
 				dsList.Add(DifficultySetting.medium);
 				goto case DifficultySetting.easy;
+			case DifficultySetting.supereasy:
 			case DifficultySetting.easy:
 				dsList.Add(DifficultySetting.easy);
 				break;

@@ -11,6 +11,7 @@ namespace SpaceGame.SceneSetup {
 		private const float DEFAULTVOLUME = .4f;
 		private GameObject gameObject;
 		private AudioSource source;
+		private bool paused;
 		private static BGMusic _instance;
 		
 		private GameEventManager.GameEventHandler listenerDelegate;
@@ -78,10 +79,13 @@ namespace SpaceGame.SceneSetup {
 		protected static void Listener(string eventName, string value) {
 			//pause stuff
 			if(eventName == "Pause") {
+				// Only music that this listener paused is resumed.
 				if(Instance.source.isPlaying) {
 					Instance.source.Pause();
-				}else{
+					Instance.paused = true;
+				}else if(Instance.paused){
 					Instance.source.Play();
+					Instance.paused = false;
 				}
 			}
 		}

@@ -202,12 +202,10 @@ namespace SpaceGame.SceneSetup {
 		private void SaveGame(bool failed) {
 			if (thisScore != null) {
 				sceneFinished = true;
-				// Story mode increments attempts again below, so one story run counts as two.
 				thisScore.attempts++;
 				if (scoreValues != null) {
 					switch(thisMode) {
 					case LevelModes.story:
-						thisScore.attempts++;
 						thisScore.totalScore += scoreValues.totalScore;
 						thisScore.lastScore = scoreValues.totalScore;
 						if (thisScore.maxScore < scoreValues.totalScore) {

@@ -13,6 +13,9 @@ namespace SpaceGame.SceneSetup {
 		private const float DEFAULTPITCH = 1.0f;
 		private float volumeModifier = 1.0f;
 
+		/// <summary>The engine adds no bare MonoBehaviour, so the player's coroutines run on this.</summary>
+		private class SoundRunner : MonoBehaviour {}
+
 		public static TwoDSoundPlayer Instance
 	    {
 	      get
@@ -23,7 +26,7 @@ namespace SpaceGame.SceneSetup {
 				_instance.sources = new AudioSource[TOTALSOURCES];
 				_instance.gameObject = new GameObject();
 				_instance.gameObject.name = "TwoDSoundPlayer";
-				_instance.gameObject.AddComponent(typeof(MonoBehaviour));
+				_instance.gameObject.AddComponent(typeof(SoundRunner));
 				Object.DontDestroyOnLoad(_instance.gameObject);
 
 				for(int i = 0; i < TOTALSOURCES; ++i) {
@@ -60,8 +63,9 @@ namespace SpaceGame.SceneSetup {
 			
 			for (int i=0;i<TOTALSOURCES;i++) {
 				if (!_instance.sources[i].isPlaying) {
-					// A new source component replaces the slot each time, so components accumulate
-					// on the object.
+					// A new source component replaces the slot each time; the idle one it replaces
+					// is removed.
+					Object.Destroy(_instance.sources[i]);
 					_instance.sources[i] = _instance.gameObject.AddComponent<AudioSource>();
 					playedSound = true;
 					Instance.sources[i].pitch = pitch;
