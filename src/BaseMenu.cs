@@ -169,8 +169,7 @@ namespace SpaceGame
 				PlayCursorMove();
 
 				// If the current difficulty is not in the list, the loop ends with i == Length.
-				// Stepping down then indexes Length-1, and stepping up indexes Length, which is
-				// out of range.
+				// Stepping down then gives the last entry and stepping up the first.
 				DifficultySetting[] difficulties = GameData.GetAccount().GetAvailableDifficulties();
 				int i;
 				for(i=0;i < difficulties.Length;i++) {
@@ -179,7 +178,7 @@ namespace SpaceGame
 					}
 				}
 				if(change > 0) {
-					if(i == difficulties.Length-1) {
+					if(i >= difficulties.Length-1) {
 						GameData.SetDifficulty(difficulties[0]);
 					}
 					else {

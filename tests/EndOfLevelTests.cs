@@ -19,9 +19,13 @@ namespace SpaceGame.Tests {
 			Fresh.RealTime(0.3f);
 		}
 
-		/// <summary>A passed first level, stepped through notices, money and score to the navigation menu.</summary>
-		Ship ToNavigation() {
+		/// <summary>A passed first level, stepped through notices, money and score to the navigation menu; paused once on the way if asked.</summary>
+		Ship ToNavigation(bool pausedFirst = false) {
 			Ship ship = Fresh.Play();
+			if (pausedFirst) {
+				Fresh.Press("Escape");
+				Fresh.Press("Escape");
+			}
 			Fresh.Finish(ship);
 			Fresh.Press("Fire1");
 			Fresh.Press("Fire1");
@@ -66,7 +70,9 @@ namespace SpaceGame.Tests {
 
 		[Fact]
 		public void NavigationPlaysAnotherModeOnceAllAreUnlocked() {
-			ToNavigation();
+			// The pause menu first opened while the modes were locked; the pass shows the mode row again.
+			ToNavigation(true);
+			Assert.NotNull(Fresh.Find("modeSelect"));
 			Stick("Vertical", -1);
 			Stick("Vertical", -1);
 			Stick("Horizontal", 1);
@@ -167,6 +173,19 @@ namespace SpaceGame.Tests {
 			Stick("Vertical", -1);
 			Fresh.Press("Fire1");
 			Assert.Equal("titleAndLevelSelect", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void AFireHeldAsThePauseMenuReopensSelectsNothing() {
+			Fresh.Play();
+			Fresh.Press("Escape");
+			Fresh.Press("Escape");
+			Fresh.RealTime(0.5f);
+			Fresh.Press("Escape");
+			Fresh.Press("Fire1");
+			Fresh.Press("Fire1");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.NotNull(Fresh.Find("levelInteruptMenu"));
 		}
 
 		/// <summary>Escape pauses the music and Escape again resumes it.</summary>

@@ -136,9 +136,8 @@ namespace SpaceGame.Menus  {
                 axisInUse = AXISWAITSECONDS;
             }
             else {
-                // Milliseconds is only the millisecond component of the TimeSpan, not the total,
-                // so a gap of 1.2 seconds counts as 0.2.
-                float secondsPassed = (System.DateTime.Now.Subtract(lastSystemTime).Milliseconds / 1000f);
+                // The whole gap counts, so 1.2 seconds counts as 1.2.
+                float secondsPassed = (float)(System.DateTime.Now.Subtract(lastSystemTime).TotalMilliseconds / 1000f);
                 axisInUse -= secondsPassed;
                 if (axisInUse < 0)
                 {

@@ -141,7 +141,7 @@ namespace SpaceGame.Menus {
             Debug.Log("LevelSelect Called " + levelNumber);
             if (levelNumber != -1)
             {
-                selectedLevelNumber = levelNumber;
+                // ChangeLevel unhighlights the old selection before it records the new one.
                 ChangeLevel(levelNumber, true);
             }
             
@@ -191,6 +191,8 @@ namespace SpaceGame.Menus {
 
                 Transform ln = loadedLevels[currentAct.Value.name].transform.FindChild("LevelName");
                 activeLevelName = ln.GetComponent<tk2dTextMesh>();
+                // The count and selection are this act's, not those of the last act shown.
+                LoadLevelSetDetails();
             }
             else {
                 // instantiate new level menu from prefab

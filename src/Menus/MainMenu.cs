@@ -39,8 +39,8 @@ namespace SpaceGame.Menus
         private void ButtonDown()
         {
             // The scene index is the drop-down index plus one, so scene 0 is never loaded from
-            // here. This is unlike ButtonDown, which uses dropDown with no null check.
-            UnityEngine.Application.LoadLevel(dropDown.Index + 1);
+            // here. Without a drop-down its first entry, index 0, is taken.
+            UnityEngine.Application.LoadLevel((dropDown ? dropDown.Index : 0) + 1);
         }
 
         private void Clicked(tk2dUIItem clickedUIItem)

@@ -50,9 +50,10 @@ namespace SpaceGame.Menus
             {
                 sceneManager = (SceneManager)temp.GetComponent(typeof(SceneManager));
             }
-            // This assumes continueButton was found. If it is missing, Awake throws here before
-            // the balance sheet is shown.
-            continueText = (tk2dTextMesh)continueButton.transform.FindChild("continueText").GetComponent(typeof(tk2dTextMesh));
+            if (continueButton)
+            {
+                continueText = (tk2dTextMesh)continueButton.transform.FindChild("continueText").GetComponent(typeof(tk2dTextMesh));
+            }
             audioSource = (AudioSource)transform.GetComponent(typeof(AudioSource));
 
             // This runs only in Awake, so funds are credited once per instance even if the menu is
@@ -80,6 +81,11 @@ namespace SpaceGame.Menus
         private void ContinueDown()
         {
             PlaySound(cursorSelect);
+            // With no score menu to go to, this one stays shown.
+            if (nextMenu == null)
+            {
+                return;
+            }
             // Disabling this menu runs OnDisable, which removes the button handler before the next
             // menu shows.
             gameObject.SetActive(false);

@@ -162,6 +162,7 @@ namespace SpaceGame.Menus
 				availableModes.AddLast (LevelModes.health);
 				availableModes.AddLast (LevelModes.free);
 				canChangeMode = true;
+				modeButton.gameObject.SetActive (true);
 			} else {
 				canChangeMode = false;
 				modeButton.gameObject.SetActive (false);
@@ -180,9 +181,10 @@ namespace SpaceGame.Menus
 				firstOptionDisabled = true;
 				returnButton.gameObject.SetActive(false);
 			}
-			// This blocks input for a quarter second, so a fire press still held when the menu
-			// opens does nothing.
+			// This blocks input for a quarter second from now, so a fire press still held when the
+			// menu opens does nothing.
 			axisInUse = AXISWAITSECONDS;
+			lastSystemTime = System.DateTime.Now;
 		}
 		
 		// Update is called once per frame
@@ -225,11 +227,11 @@ namespace SpaceGame.Menus
 		}
 
 		void ChangeMode(float direction) {
-			// Story and free are the ends of the list; pressing past either end leaves the
+			// Story and the last mode are the ends of the list; pressing past either end leaves the
 			// selection as it is.
 			if (direction < 0 && selectedMode.Value != LevelModes.story) {
 				selectedMode = availableModes.Find(selectedMode.Value).Previous;
-			} else if (direction > 0 && selectedMode.Value != LevelModes.free) {
+			} else if (direction > 0 && selectedMode.Next != null) {
 				selectedMode = availableModes.Find(selectedMode.Value).Next;
 			}
 			modeText.text = "< " + Level.LevelModesToString (selectedMode.Value) + " >";
@@ -398,6 +400,10 @@ namespace SpaceGame.Menus
 			TwoDSoundPlayer.Play(clip, 1.0f);
 		}
 		
+		void OnDestroy() {
+			GameEventManager.UnSubscribe(listenerDelegate);
+		}
+		
 		void OnDisable() {
 			// Only the handler recorded in firstOption or secondOption is removed, which matches
 			// the swaps in Reset, ChangeMode and Listener.
@@ -435,7 +441,8 @@ namespace SpaceGame.Menus
 				levelOver = true;
 				if(eventName == "ScoresReady" || eventName == "ScoresReady:Passed") {
 					if(GameData.GetLevel() != null && GameData.GetLevel().Next != null) {
-						canChangeMode = true;
+						// The mode row is offered only when more than story is available.
+						canChangeMode = availableModes.Count > 1;
 						firstOption = SelectOptions.next;
 						returnButton.OnDown -= ReturnDown;
 						returnButton.OnDown += NextDown;

@@ -41,8 +41,9 @@ namespace SpaceGame.Menus
 			if(sceneObj) {
 				sceneManager = (SceneManager)sceneObj.GetComponent(typeof(SceneManager));
 			}
-			// This runs outside the null check above, so a missing "continue" child throws here.
-			continueText = (tk2dTextMesh)continueButton.transform.FindChild("continueText").GetComponent(typeof(tk2dTextMesh));
+			if(continueButton) {
+				continueText = (tk2dTextMesh)continueButton.transform.FindChild("continueText").GetComponent(typeof(tk2dTextMesh));
+			}
 			
 			audioSource = (AudioSource)transform.GetComponent(typeof(AudioSource));
 		}
@@ -68,6 +69,10 @@ namespace SpaceGame.Menus
 			Debug.Log(gameObject.name + " going to next menu " + (moneyMenuNext ? "Money" : "Level End"));
 			PlaySound (cursorSelect);
 
+			// With no next menu to go to, this one stays shown.
+			if(GetNextMenu() == null) {
+				return;
+			}
 			// This menu is turned off before the next one is turned on, so only one of the two is
 			// ever active.
 			gameObject.SetActive(false);

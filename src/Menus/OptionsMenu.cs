@@ -99,7 +99,6 @@ namespace SpaceGame.Menus
 					VolumeChange(-CHANGEAMOUNT, selectedOption);
 					axisInUse = AXISWAITSECONDS;
 			} else if(Input.GetButtonDown("Fire1") && selectedOption == OptionSelectStates.back) {
-					PlayCursorSelect();
 					BackButton();
 			}
 		}

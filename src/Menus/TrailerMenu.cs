@@ -106,9 +106,8 @@ namespace SpaceGame.Menus {
 				// The lines are shown only after moving down, and they appear one second later.
 				StartCoroutine(EnableAnimeLines());
 			} else {
-				// DateTime.Milliseconds is only the millisecond part of the gap, from 0 to 999,
-				// not the total length of time; the menu relies on frames being short.
-				float timeElapsed = DateTime.Now.Subtract(lastSystemTime).Milliseconds / 1000f;
+				// The whole gap counts, however long the frame.
+				float timeElapsed = (float)(DateTime.Now.Subtract(lastSystemTime).TotalMilliseconds / 1000f);
 				axisInUse -= timeElapsed;
 				
 				if(axisInUse < 0) {

@@ -26,6 +26,10 @@ namespace SpaceGame.Menus.TouchControls {
 			}
 		}
 		
+		void OnDestroy() {
+			GameEventManager.UnSubscribe(listenerDelegate);
+		}
+		
 		private void Listener(string eventName, string value) {
 			if(useTouchCOntrols) {
 				// Pause flips visibility until any ScoresReady event ends the level, after which
