@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using SpaceGame.Example;
 using SpaceGame.Events;
 using SpaceGame.GameObjects;
@@ -180,7 +179,10 @@ namespace SpaceGame.Tests {
 			Assert.Equal(80f, ship.health.health);
 			ship.effects.onDestroyExplosion = null;
 			ship.hulls.Add(null);
-			Assert.True(Task.Run(() => ship.Destroy()).Wait(5000));
+			// Destroy runs aside, so a loop that never ends fails the test instead of hanging it.
+			System.Threading.Thread destroying = new System.Threading.Thread(() => ship.Destroy()) { IsBackground = true };
+			destroying.Start();
+			Assert.True(destroying.Join(5000));
 			Assert.Empty(ship.hulls);
 			EngineHost.Seconds(0.6f);
 			Assert.False(ship.gameObject.activeSelf);
