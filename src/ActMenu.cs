@@ -159,7 +159,7 @@ namespace SpaceGame
 				LinkedListNode<GameAct> node = availableActs.First;
 				while(node != null) {
 					GameObject actGameObjectNode = (GameObject) Instantiate(actPrefab);
-					actGameObjectNode.transform.parent = ((Component)transform).transform;
+					actGameObjectNode.transform.parent = transform;
 					actGameObjectNode.transform.localPosition = new Vector3(ACTSELECTX, ACTSELECTSTARTY + ACTSELECTINCREMENT*node.Value.order, ACTSELECTZ);
 					actGameObjectNode.transform.localScale = actPrefab.transform.localScale;
 					actGameObjectNode.name = node.Value.name;

@@ -69,7 +69,7 @@ namespace SpaceGame
 				// A new account shows "Begin" and hides act selection, since there is no progress
 				// to choose from yet.
 				if(GameData.GetAccount().newAccount) {
-					tk2dTextMesh mesh = (tk2dTextMesh)transform.FindChild("continueSelect").FindChild("continueSelectText").GetComponent<tk2dTextMesh>();
+					tk2dTextMesh mesh = transform.FindChild("continueSelect").FindChild("continueSelectText").GetComponent<tk2dTextMesh>();
 					mesh.text = "Begin";
 					if(enabledBaseStates.Contains(BaseSelectStates.actSelect)) {
 						enabledBaseStates.Remove(BaseSelectStates.actSelect);

@@ -36,7 +36,7 @@ namespace SpaceGame.GameObjects
 
             // The child layout Flame/InnerCore, Flame/DustTrigger and Flame/EffectTrigger must
             // exist, or Awake throws.
-            flame = ((Transform)transform.FindChild("Flame")).gameObject;
+            flame = transform.FindChild("Flame").gameObject;
             flameEmitter = (ParticleSystem)flame.transform.FindChild("InnerCore").GetComponent(typeof(ParticleSystem));
             dustTrigger = (ParticleSystem)flame.transform.FindChild("DustTrigger").GetComponent(typeof(ParticleSystem)); 
             flameSound = (AudioSource)flame.GetComponent("AudioSource");

@@ -74,7 +74,7 @@ namespace SpaceGame.GameObjects
         {
             // Awake expects children named Flame, Flame/InnerCore, Flame/DustTrigger,
             // Flame/EffectTrigger and Smoke; a missing one throws here.
-            flame = (GameObject)transform.FindChild("Flame").gameObject;
+            flame = transform.FindChild("Flame").gameObject;
 
             //Looks through all the flame particles, gets them, then adds them to the linked list.
             flameEmitter = new LinkedList<ParticleSystem>();
@@ -94,7 +94,7 @@ namespace SpaceGame.GameObjects
             flameSound = (AudioSource)flame.GetComponent("AudioSource");
 
             shipSprite = (tk2dSprite)this.GetComponent(typeof(tk2dSprite));
-            effectTrigger = (GameObject)flame.transform.FindChild("EffectTrigger").gameObject;
+            effectTrigger = flame.transform.FindChild("EffectTrigger").gameObject;
 
             //Camera Shake stuff
             GameObject cameraObject = GameObject.FindGameObjectWithTag("GameCamera");
@@ -102,9 +102,9 @@ namespace SpaceGame.GameObjects
             // path later throws.
             cameraShake = cameraObject.GetComponent<Shake>();
 
-            smoke = (ParticleSystem)transform.FindChild("Smoke").GetComponent<ParticleSystem>();
-            cameraSmoke = (CameraSmoke)Camera.main.GetComponent<CameraSmoke>();
-            fireSound = (AudioSource)smoke.gameObject.GetComponent<AudioSource>();
+            smoke = transform.FindChild("Smoke").GetComponent<ParticleSystem>();
+            cameraSmoke = Camera.main.GetComponent<CameraSmoke>();
+            fireSound = smoke.gameObject.GetComponent<AudioSource>();
             hitSound = this.gameObject.GetComponent<PlayRandomizedSound>();
 
             // Effect volume defaults to 0.8 unless the player saved SEVolume; flame and fire
@@ -469,8 +469,8 @@ namespace SpaceGame.GameObjects
 	    public void DestroyLandingGear()
 	    {
 		    //Landing Gear Stuff//
-		    GameObject landingGearObject = (GameObject)transform.FindChild("LandingGear").gameObject;
-		    GameObject landingGearExplosion = (GameObject)landingGearObject.transform.FindChild("LGExplosion").gameObject;
+		    GameObject landingGearObject = transform.FindChild("LandingGear").gameObject;
+		    GameObject landingGearExplosion = landingGearObject.transform.FindChild("LGExplosion").gameObject;
 		    landingGearExplosion.SetActive(true);
 		    BoxCollider landingGearCollider = (BoxCollider) landingGearObject.GetComponent(typeof(BoxCollider));
 		    landingGearCollider.enabled = false;

@@ -73,7 +73,7 @@ namespace SpaceGame.GameObjects
                     playerPrefVolume = PlayerPrefs.GetFloat("SEVolume");
                 }
 
-                cameraSmoke = (CameraSmoke)Camera.main.GetComponent<CameraSmoke>();
+                cameraSmoke = Camera.main.GetComponent<CameraSmoke>();
 
                 if (smolder != null)
                 {
