@@ -23,14 +23,14 @@ namespace SpaceGame.Effects {
 		
 		private float timeTilNextShot;
 
-		private bool shootHERSHOOOOOOTHER = true;
+		private bool shooting = true;
 		public string goWord = string.Empty;
 		private GameEventManager.GameEventHandler listenerDelegate;
 
 		void Awake() {
 			// With a go word set, firing waits until an event with that name arrives.
 			if(goWord != string.Empty) {
-				shootHERSHOOOOOOTHER = false;
+				shooting = false;
 				listenerDelegate = new GameEventManager.GameEventHandler(ObjectShooterListener);
 				GameEventManager.Subscribe(listenerDelegate);
 			}
@@ -51,7 +51,7 @@ namespace SpaceGame.Effects {
 		}
 		
 		void LateUpdate() {
-			if(shootHERSHOOOOOOTHER) {
+			if(shooting) {
 				// Fires on the first frame that it is enabled, then every secondsBetweenShots.
 				if(timeTilNextShot <= 0) {
 					ShootPrefab();
@@ -107,7 +107,7 @@ namespace SpaceGame.Effects {
 
 		protected void ObjectShooterListener(string eventName, string value) {
 			if(eventName == goWord) {
-				shootHERSHOOOOOOTHER = true;
+				shooting = true;
 			}
 		}
 		

@@ -250,14 +250,14 @@ namespace SpaceGame.GameObjects
                 int noDamageCount = 0;
                 // Each contact point is checked on both colliders, so tags work whichever side
                 // owns them.
-                foreach (ContactPoint thisCollider in collision.contacts)
+                foreach (ContactPoint contact in collision.contacts)
                 {
-                    if (thisCollider.thisCollider.tag == "LandingGear" || thisCollider.otherCollider.tag == "LandingGear")
+                    if (contact.thisCollider.tag == "LandingGear" || contact.otherCollider.tag == "LandingGear")
                     {
                         hitLandingGear = true;
                     }
 		            
-                    if (thisCollider.thisCollider.tag == "NoDamage" || thisCollider.otherCollider.tag == "NoDamage")
+                    if (contact.thisCollider.tag == "NoDamage" || contact.otherCollider.tag == "NoDamage")
                     {
                         ++noDamageCount;
                     }

@@ -23,7 +23,7 @@ namespace SpaceGame.Menus {
 
         void OnMouseDown()
         {
-            levelModeMenu.DoTheThing(ConvertName(name));
+            levelModeMenu.ModeSelect(ConvertName(name));
         }
 
         private ModeSelectStates ConvertName(string modeGOName)

@@ -56,7 +56,7 @@ namespace SpaceGame.Menus
             {
                 // Fire1 is checked only after both move branches, so on a frame where the stick
                 // also moves, the move wins and the select is ignored.
-                DoTheThing(currentModeState.Value);
+                ModeSelect(currentModeState.Value);
             }
         }
 
@@ -64,7 +64,7 @@ namespace SpaceGame.Menus
         /// Back returns to the level list. Any other state stores the mapped mode for the selected
         /// act and level, then loads that level.
         /// </summary>
-        public void DoTheThing(ModeSelectStates modeState)
+        public void ModeSelect(ModeSelectStates modeState)
         {
             PlayCursorSelect();
 
@@ -122,9 +122,9 @@ namespace SpaceGame.Menus
 
         private void ChangeMode(int modeNumberChange)
         {
-            //Unselect the testBox and set the textColor to the UNSELECTEDCOLOR
-            Transform look = modeMenu.transform.FindChild(currentModeState.Value.ToString() + "Select");
-            foreach (tk2dTextMesh t2m in look.GetComponentsInChildren(typeof(tk2dTextMesh)))
+            //Unselect the old mode box and set the textColor to the UNSELECTEDCOLOR
+            Transform oldModeBox = modeMenu.transform.FindChild(currentModeState.Value.ToString() + "Select");
+            foreach (tk2dTextMesh t2m in oldModeBox.GetComponentsInChildren(typeof(tk2dTextMesh)))
             {
                 t2m.color = UNSELECTEDCOLOR;
             }
@@ -142,15 +142,15 @@ namespace SpaceGame.Menus
 
             Debug.Log("Current mode set to " + currentModeState.Value.ToString());
 
-            //Set the textColor of the testBox to the SELECTEDCOLOR. They're still not selected, but they're the right colour
-            Transform test = modeMenu.transform.FindChild(currentModeState.Value.ToString() + "Select");
-            foreach (tk2dTextMesh t2m in test.GetComponentsInChildren(typeof(tk2dTextMesh)))
+            //Set the textColor of the new mode box to the SELECTEDCOLOR. They're still not selected, but they're the right colour
+            Transform newModeBox = modeMenu.transform.FindChild(currentModeState.Value.ToString() + "Select");
+            foreach (tk2dTextMesh t2m in newModeBox.GetComponentsInChildren(typeof(tk2dTextMesh)))
             {
                 t2m.color = SELECTEDCOLOR;
             }
 
             // Only the selector's y changes, so it lines up with the row of the newly chosen mode.
-            modeSelector.transform.localPosition = new Vector3(modeSelector.transform.localPosition.x, test.localPosition.y, modeSelector.transform.localPosition.z);
+            modeSelector.transform.localPosition = new Vector3(modeSelector.transform.localPosition.x, newModeBox.localPosition.y, modeSelector.transform.localPosition.z);
 
             //basically just wait a few seconds and refuse input until
             //that time has elapsed

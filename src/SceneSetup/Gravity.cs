@@ -50,9 +50,9 @@ namespace SpaceGame.SceneSetup {
 								obj2.gameObject.transform.position + (obj2.gameObject.transform.rotation * obj2.centerOfMass) - // the centers of mass might not be
 								(obj1.gameObject.transform.position + (obj1.gameObject.transform.rotation * obj1.centerOfMass));//in the desired location, so we adjust
 
-							// Despite its name, this is the force magnitude, G·m1·m2/r². It
-							// becomes infinite when the two centres coincide.
-							float distance = gravConstant * obj1.gameObject.rigidbody.mass * obj2.gameObject.rigidbody.mass / (diff.magnitude * diff.magnitude);
+							// The force magnitude, G·m1·m2/r². It becomes infinite when the two
+							// centres coincide.
+							float forceMagnitude = gravConstant * obj1.gameObject.rigidbody.mass * obj2.gameObject.rigidbody.mass / (diff.magnitude * diff.magnitude);
 							Vector3 forceDir = diff.normalized;
 							// Force is kept in the XY plane for the 2D game.
 							forceDir.z = 0;
@@ -63,9 +63,9 @@ namespace SpaceGame.SceneSetup {
 							
 							// The force is additionally scaled by the frame time, so gravConstant
 							// is tuned with that factor included.
-							obj1.gameObject.rigidbody.AddForce(forceDir * distance * Time.deltaTime);
+							obj1.gameObject.rigidbody.AddForce(forceDir * forceMagnitude * Time.deltaTime);
 							Debug.DrawRay(	obj1.gameObject.transform.position + (obj1.gameObject.transform.rotation * obj1.centerOfMass),
-											forceDir * distance, color);
+											forceDir * forceMagnitude, color);
 						}
 					}
 					color = (color == Color.blue)?Color.red:Color.blue;
