@@ -207,9 +207,8 @@ namespace SpaceGame.Menus {
                 activeLevelName.text = currentAct.Value.levels.First.Value.name;
                 levelMenu.SetActive(true);
 
-                Transform levelNameT = levelMenu.transform.FindChild("LevelName");
-                levelNameT.localPosition = new Vector3(LEVELNAMEX, LEVELNAMEY, LEVELNAMEZ);
-                levelNameT.localScale = new Vector3(LEVELNAMESCALE, LEVELNAMESCALE, 1f);
+                levelNameTransform.localPosition = new Vector3(LEVELNAMEX, LEVELNAMEY, LEVELNAMEZ);
+                levelNameTransform.localScale = new Vector3(LEVELNAMESCALE, LEVELNAMESCALE, 1f);
 
                 GameObject levelSelect = (GameObject)Instantiate(levelSelectPrefab);
                 levelSelect.transform.parent = levelMenu.transform;

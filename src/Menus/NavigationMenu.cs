@@ -114,7 +114,6 @@ namespace SpaceGame.Menus
 			GameEventManager.Subscribe(listenerDelegate);
 
 			startingMode = GameData.GetMode();
-			Account acc = GameData.GetAccount();
 
 			// This shows the mode the level was started in, because selectedMode starts at story.
 			modeText.text = "< " + Level.LevelModesToString(startingMode) + " >";

@@ -84,8 +84,6 @@ namespace SpaceGame.Menus {
 		private void Update () {
 			
 			if(showMenu) {
-				float hAxis = Input.GetAxisRaw("Horizontal");
-				
 				// Fire1 only continues once the axis debounce has run down to zero, so a held
 				// press from the previous screen is not taken as a choice.
 				if(!inTransistion && Input.GetButtonDown("Fire1") && axisInUse == 0) {

@@ -69,9 +69,6 @@ namespace SpaceGame.SceneSetup {
 		}
 
 		public KeyValuePair<string, float> GetTimeBonus() {
-			KeyValuePair<string, float> bonus;
-			bonus = new KeyValuePair<string, float>();
-
 			// Seconds left times the rate, e.g. (60-45)*2 = 30; negative only when
 			// hasNegativeBonus is set.
 			float bonusValue = (this.targetTime - this.timeElapsed) * this.bonusPerSecond;
