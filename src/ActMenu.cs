@@ -43,17 +43,17 @@ namespace SpaceGame
 			/// </summary>
 			protected override void HandleMenuInput (float horizontal, float vertical, float horChange, float vertChange) {
 				if(currentAct != null 
-				   && vertical > 0.0f && vertChange >= 0.0f && axisInUse == 0.0f) {
+				   && vertical > INPUTDEADZONE && vertChange >= 0.0f && axisInUse == 0.0f) {
 					PlayCursorMove();
 					ChangeAct(currentAct.Previous);
 				}
 				else if(currentAct == null
-				        && vertical < -0.0f && vertChange <= 0.0f && axisInUse == 0.0f) {
+				        && vertical < -INPUTDEADZONE && vertChange <= 0.0f && axisInUse == 0.0f) {
 					PlayCursorMove();
 					ChangeAct(GameData.GetAccount().GetAvailableActs().First);
 				}
 				else if(currentAct != null && currentAct.Next != null
-				        && vertical < -0.0f && vertChange <= 0.0f && axisInUse == 0.0f) {
+				        && vertical < -INPUTDEADZONE && vertChange <= 0.0f && axisInUse == 0.0f) {
 					PlayCursorMove();
 					ChangeAct(currentAct.Next);
 				}

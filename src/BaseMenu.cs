@@ -82,15 +82,15 @@ namespace SpaceGame
 				// Each move requires axisInUse to have decayed to 0, and requires the stick not to
 				// be moving back toward centre (change sign). This keeps a held stick from
 				// skipping several rows per frame.
-				if(vertical < -0.0 && baseSelectState.Next != null && vertChange <= 0.0f && axisInUse == 0.0f) {
+				if(vertical < -INPUTDEADZONE && baseSelectState.Next != null && vertChange <= 0.0f && axisInUse == 0.0f) {
 					PlayCursorMove();
 					ChangeBaseState(baseSelectState.Next);
 				}
-				else if(vertical > 0.0f && baseSelectState.Previous != null && vertChange >= 0.0f && axisInUse == 0.0f) {
+				else if(vertical > INPUTDEADZONE && baseSelectState.Previous != null && vertChange >= 0.0f && axisInUse == 0.0f) {
 					PlayCursorMove();
 					ChangeBaseState(baseSelectState.Previous);
 				}
-				else if(horizontal > 0.0f && horChange >= 0.0f && axisInUse == 0.0f) {
+				else if(horizontal > INPUTDEADZONE && horChange >= 0.0f && axisInUse == 0.0f) {
 					if(baseSelectState.Value == BaseSelectStates.playerSelect) {
 						PlayerChange(1);
 					}
@@ -98,7 +98,7 @@ namespace SpaceGame
 						DifficultyChange(1);
 					}
 				}
-				else if(horizontal < -0.0f && horChange <= 0.0f && axisInUse == 0.0f) {
+				else if(horizontal < -INPUTDEADZONE && horChange <= 0.0f && axisInUse == 0.0f) {
 					if(baseSelectState.Value == BaseSelectStates.playerSelect) {
 						PlayerChange(-1);
 					}

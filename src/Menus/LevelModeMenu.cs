@@ -42,12 +42,12 @@ namespace SpaceGame.Menus
         {
             // The Previous and Next checks stop the cursor at either end instead of wrapping.
             // axisInUse must be 0, so a held stick moves only one step per wait period.
-            if (currentModeState.Previous != null && vertical > 0 && vertChange >= 0 && axisInUse == 0)
+            if (currentModeState.Previous != null && vertical > INPUTDEADZONE && vertChange >= 0 && axisInUse == 0)
             {
                 PlayCursorMove();
                 ChangeMode(-1);
             }
-            else if (currentModeState.Next != null && vertical < -0 && vertChange <= 0 && axisInUse == 0)
+            else if (currentModeState.Next != null && vertical < -INPUTDEADZONE && vertChange <= 0 && axisInUse == 0)
             {
                 PlayCursorMove();
                 ChangeMode(1);
