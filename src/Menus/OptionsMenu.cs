@@ -58,7 +58,7 @@ namespace SpaceGame.Menus
 		protected override void HandleMenuInput(float horizontal, float vertical, float horChange, float vertChange) {
 			// Down goes back, master, effects, music and wraps to back; up goes the opposite way.
 			// The screen order is master, music, effects, so the cursor does not follow the rows.
-			if(vertical < 0 && vertChange <= 0 && axisInUse == 0) {
+			if(vertical < -INPUTDEADZONE && vertChange <= 0 && axisInUse == 0) {
 				switch(selectedOption) { 
 				case OptionSelectStates.back:
 					ChangeOptionState(OptionSelectStates.masterVolumeSelect);
@@ -75,7 +75,7 @@ namespace SpaceGame.Menus
 					ChangeOptionState(OptionSelectStates.back);
 					break;
 				}
-			} else if(vertical > 0 && vertChange >= 0 && axisInUse == 0) {
+			} else if(vertical > INPUTDEADZONE && vertChange >= 0 && axisInUse == 0) {
 				switch(selectedOption) { 
 				case OptionSelectStates.back:
 					ChangeOptionState(OptionSelectStates.musicVolumeSelect);
@@ -92,10 +92,10 @@ namespace SpaceGame.Menus
 					ChangeOptionState(OptionSelectStates.soundEffectVolumeSelect);
 					break;
 				}
-			} else if(horizontal > 0 && selectedOption != OptionSelectStates.back && horChange >= 0 && axisInUse == 0 ) {
+			} else if(horizontal > INPUTDEADZONE && selectedOption != OptionSelectStates.back && horChange >= 0 && axisInUse == 0 ) {
 					VolumeChange(CHANGEAMOUNT, selectedOption);
 					axisInUse = AXISWAITSECONDS;
-			} else if(horizontal < 0 && selectedOption != OptionSelectStates.back && horChange <= 0 && axisInUse == 0) {
+			} else if(horizontal < -INPUTDEADZONE && selectedOption != OptionSelectStates.back && horChange <= 0 && axisInUse == 0) {
 					VolumeChange(-CHANGEAMOUNT, selectedOption);
 					axisInUse = AXISWAITSECONDS;
 			} else if(Input.GetButtonDown("Fire1") && selectedOption == OptionSelectStates.back) {
@@ -210,7 +210,7 @@ namespace SpaceGame.Menus
 			VolumeChange(CHANGEAMOUNT, OptionSelectStates.masterVolumeSelect);
 		}
 		public void SEDown() {
-			VolumeChange(-.05f, OptionSelectStates.soundEffectVolumeSelect);
+			VolumeChange(-CHANGEAMOUNT, OptionSelectStates.soundEffectVolumeSelect);
 		}
 		public void SEUp() {
 			VolumeChange(CHANGEAMOUNT, OptionSelectStates.soundEffectVolumeSelect);
