@@ -94,23 +94,23 @@ namespace SpaceGame.Menus {
         protected override void HandleMenuInput(float horizontal, float vertical, float horChange, float vertChange)
         {
             // All moves require axisInUse to be zero, which ChangeLevel sets back to 0.25.
-            if (selectedLevelNumber > 0 && horizontal < -0 && horChange <= 0 && axisInUse == 0)
+            if (selectedLevelNumber > 0 && horizontal < -INPUTDEADZONE && horChange <= 0 && axisInUse == 0)
             {
                     PlayCursorMove();
                     ChangeLevel(-1);
             }
-            else if (selectedLevelNumber < availableLevels && horizontal > 0 && horChange >= 0 && axisInUse == 0)
+            else if (selectedLevelNumber < availableLevels && horizontal > INPUTDEADZONE && horChange >= 0 && axisInUse == 0)
             {
                     PlayCursorMove();
                     ChangeLevel(1);
             }
-            else if ((selectedLevelNumber - LEVELSELECTCOLUMNS) >= 0 && vertical > 0 && vertChange >= 0 && axisInUse == 0)
+            else if ((selectedLevelNumber - LEVELSELECTCOLUMNS) >= 0 && vertical > INPUTDEADZONE && vertChange >= 0 && axisInUse == 0)
             {
                     PlayCursorMove();
                     ChangeLevel(-1 * LEVELSELECTCOLUMNS);
             }
             else if (((selectedLevelNumber + LEVELSELECTCOLUMNS) <= availableLevels || downScrollAvailable)
-                     && vertical < -0 && vertChange <= 0 && axisInUse == 0)  // DOWN ARROW
+                     && vertical < -INPUTDEADZONE && vertChange <= 0 && axisInUse == 0)  // DOWN ARROW
             {
                     // E.g. at 7 of 9 levels, +5 would give 12, so the move is clamped to +2.
                     if ((selectedLevelNumber + LEVELSELECTCOLUMNS) > availableLevels)
@@ -250,7 +250,7 @@ namespace SpaceGame.Menus {
                     // by -2000 and then back up two rows, so rows 3 and 4 start a new page at y
                     // 300 less 2000.
                     levelSelect1.transform.localPosition = new Vector3(LEVELSELECTXSTART + LEVELSELECTXINCREMENT * (levelCount - rows * LEVELSELECTCOLUMNS),
-                                                                       LEVELSELECTYSTART + LEVELSELECTYINCREMENT * Mathf.Floor((levelCount) / LEVELSELECTCOLUMNS) + Mathf.Floor(rows / 2) * LEVELSELECTYOFFSCREENINCREMENT - Mathf.Floor(rows / 2) * LEVELSELECTYINCREMENT * 2, levelSelect1.transform.localPosition.z);
+                                                                       LEVELSELECTYSTART + LEVELSELECTYINCREMENT * Mathf.Floor((levelCount) / LEVELSELECTCOLUMNS) + Mathf.Floor(rows / LEVELSELECTROWS) * LEVELSELECTYOFFSCREENINCREMENT - Mathf.Floor(rows / LEVELSELECTROWS) * LEVELSELECTYINCREMENT * LEVELSELECTROWS, levelSelect1.transform.localPosition.z);
 
                     levelSelect1.name = currentAct.Value.name + "-" + levelCount;
 

@@ -411,8 +411,8 @@ namespace SpaceGame.SceneSetup {
 			}
 			// Events named "STAT:<name>" add a notice and, with a value, a stat; the name needs at
 			// least two characters after the prefix.
-			if (eventName.Length > "STAT:".Length + 1 && eventName.Substring(0, "STAT:".Length) == "STAT:") {
-				notices.AddLast(eventName.Substring("STAT:".Length));
+			if (eventName.Length > Account.STATEVENTSTRING.Length + 1 && eventName.Substring(0, Account.STATEVENTSTRING.Length) == Account.STATEVENTSTRING) {
+				notices.AddLast(eventName.Substring(Account.STATEVENTSTRING.Length));
 				if (value != string.Empty) {
 					Account tempAcct = GameData.GetAccount();
 					if (tempAcct != null)	{
@@ -421,16 +421,16 @@ namespace SpaceGame.SceneSetup {
 
 						// A value like "OVERWRITE:5" replaces the stat instead of adding to it;
 						// the number follows the prefix.
-						if (value.Contains("OVERWRITE:")) {
+						if (value.Contains(AchievementManager.OVERWRITEEVENTSTRING)) {
 							overwrite = true;
-							overwriteOffset = "OVERWRITE:".Length;
+							overwriteOffset = AchievementManager.OVERWRITEEVENTSTRING.Length;
 						}	else {
 							overwrite = false;
 							overwriteOffset = 0;
 						}
 						// float.Parse throws on a value that is not a number.
 						float statValue = float.Parse(value.Substring(overwriteOffset));
-						tempAcct.AddStat(eventName.Substring("STAT:".Length), statValue, overwrite);
+						tempAcct.AddStat(eventName.Substring(Account.STATEVENTSTRING.Length), statValue, overwrite);
 					}
 				}
 			}
