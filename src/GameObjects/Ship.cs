@@ -159,7 +159,7 @@ namespace SpaceGame.GameObjects
 				    float additionalRotationForce = ((rotateInput > 0) ? playerRotateLeftAcceleration : playerRotateRightAcceleration) * rotateInput * Time.deltaTime;
 				    float additionalForwardAcceleration = 0f;
 				    // Thrust needs fuel above zero; the last burn may overdraw and is clamped to
-				    // zero at line 227.
+				    // zero where the fuel is burned below.
 				    if (thrusterInput > 0 && fuel > 0)
 				    {
 					    //Thruster velocity
